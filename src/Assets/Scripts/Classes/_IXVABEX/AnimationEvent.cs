@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public enum AnimationEventType
+{
+	None = 0,
+	DestroyParent,
+	DestroyThis,
+	DeActive,
+	SendMessage,
+	DeActiveOnTweenReverse,
+};
