@@ -318,7 +318,7 @@ public class BoardController : MonoBehaviour {
 			GamePanel.GetInstance().TutorialNext();
 		}
 		
-		if(BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Turn )
+		if(BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Move )
 		{
 			UpdateTurn();
 		}
@@ -341,7 +341,7 @@ public class BoardController : MonoBehaviour {
 				PrepareGameEnd(BoardCommon.GameResultType.TurnSuccess);
 			}
 		}
-		else if(m_iTurnLeft == 0 && BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Turn)
+		else if(m_iTurnLeft == 0 && BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Move)
 		{
 			if(m_bfailFirst)
 			{
@@ -762,7 +762,7 @@ public class BoardController : MonoBehaviour {
 				
 				if(BoardCell.IsRandomColor(cellType))
 				{
-					int ranArIdx = (int)cellType - (int)CellType.Random_6 ;
+					int ranArIdx = (int)cellType - (int)CellType.RandC1 ;
 					if( ranArIdx >= BoardCommon.GetInstance().m_MaxColors )
 					{
 						Debug.LogError("Error : Random Color >= m_MaxColors");
@@ -774,7 +774,7 @@ public class BoardController : MonoBehaviour {
 						randomColors[ranArIdx] = randomRemains[randomColorIdx];
 						randomRemains.RemoveAt(randomColorIdx);
 					}
-					cellType = CellType.Red + randomColors[ranArIdx];
+					cellType = CellType.Color1 + randomColors[ranArIdx];
 				}
 				
 				BoardCell cell = BoardCommon.GetInstance().CreateCell(nCell, row, col, cellType);
@@ -880,21 +880,21 @@ public class BoardController : MonoBehaviour {
         for (int nCell = 0; nCell < 81; nCell++)
         {
             PortalType type = (PortalType)MapDataManager.GetInstance().m_MapPortals[nCell];
-            if (type >= PortalType.Out)
+            if (type >= PortalType.Out1)
             {
-                if (sin[(int)type - (int)PortalType.Out] >= 0)
+                if (sin[(int)type - (int)PortalType.Out1] >= 0)
                 {
-                    return (((int)type - (int)PortalType.Out) + 1);
+                    return (((int)type - (int)PortalType.Out1) + 1);
                 }
-                sin[(int)type - (int)PortalType.Out] = nCell;
+                sin[(int)type - (int)PortalType.Out1] = nCell;
             }
-            else if (type >= PortalType.SOut)
+            else if (type >= PortalType.In1)
             {
-                if (sout[(int)type - (int)PortalType.SOut] >= 0)
+                if (sout[(int)type - (int)PortalType.In1] >= 0)
                 {
-                    return (((int)type - (int)PortalType.SOut) + 1);
+                    return (((int)type - (int)PortalType.In1) + 1);
                 }
-                sout[(int)type - (int)PortalType.SOut] = nCell;
+                sout[(int)type - (int)PortalType.In1] = nCell;
             }
         }
 
@@ -919,14 +919,14 @@ public class BoardController : MonoBehaviour {
         for (int nCell = 0; nCell < 81; nCell++)
         {
             BoardTile tile = BoardCommon.GetInstance().GetTile(nCell);
-            if (tile.m_tileType >= TileType.MoveableBlockR0_r && tile.m_tileType <= TileType.MoveableBlockDR0_r)
+            if (tile.m_tileType >= TileType.MovingBlock1_0 && tile.m_tileType <= TileType.MovingBlock2T_10)
             {
                 if (!_bCheckOnly)
                 {
                     BoardCommon.GetInstance().m_MovingBlocks.Add(nCell);
                 }
 
-                int type = (((int)tile.m_tileType) - (int)TileType.MoveableBlockR0_r) / 6;
+                int type = (((int)tile.m_tileType) - (int)TileType.MovingBlock1_0) / 6;
                 switch (type)
                 {
                     case 1:
@@ -957,7 +957,7 @@ public class BoardController : MonoBehaviour {
         while (pairTiles.Count > 0)
         {
             BoardTile pairTile = pairTiles[0];
-            int direction = ((int)pairTile.m_tileType - (int)TileType.MoveableBlockR0_r) % 6;
+            int direction = ((int)pairTile.m_tileType - (int)TileType.MovingBlock1_0) % 6;
             int direction2 = (direction + 3) % 6;
             int based = BoardCommon.GetInstance().GetNeighbourIndex(pairTile.GetBoardIndex(), (BoardNeighborNames)direction2);
             if (based == -1 || !pairBased.Contains(based))
@@ -1540,7 +1540,7 @@ public class BoardController : MonoBehaviour {
 			switch(cellMainLoop.m_bombType)
 			{
 			case CellBombType.DOT_BOMB:
-				CellType randomColor = (CellType)(Random.Range(0,BoardCommon.GetInstance().m_MaxColors) + (int)CellType.Red);
+				CellType randomColor = (CellType)(Random.Range(0,BoardCommon.GetInstance().m_MaxColors) + (int)CellType.Color1);
 				yield return StartCoroutine(Coroutine_CellColorMatch(randomColor));
 				break;
 				
@@ -1843,7 +1843,7 @@ public class BoardController : MonoBehaviour {
 			BoardCommon.GetInstance().SetCell(_SrcTile.GetBoardIndex(), _dropCell);
 		}
 		
-		CellDrop(_dropCell, _SrcTile.transform.localPosition, _iDrop, _bNewCell? BoardCell.CellTransType.NewCell : (_bSlide ? BoardCell.CellTransType.Up_Left : BoardCell.CellTransType.None));
+		CellDrop(_dropCell, _SrcTile.transform.localPosition, _iDrop, _bNewCell? BoardCell.CellTransType.NewCell : (_bSlide ? BoardCell.CellTransType.Slide : BoardCell.CellTransType.None));
 	}
 	
 	void CellIndexAndDrop11( BoardCell _dropCell, BoardTile _SrcTile, int _iDrop,  bool _bNewCell, bool _bSlide = false )
@@ -1895,7 +1895,7 @@ public class BoardController : MonoBehaviour {
 			BoardCommon.GetInstance().SetCell(_SrcTile.GetBoardIndex(), _dropCell);
 		}
 		
-		CellDrop(_dropCell, _SrcTile.transform.localPosition, _iDrop, _bNewCell? BoardCell.CellTransType.NewCell : (_bSlide ? BoardCell.CellTransType.Up_Left : BoardCell.CellTransType.None));
+		CellDrop(_dropCell, _SrcTile.transform.localPosition, _iDrop, _bNewCell? BoardCell.CellTransType.NewCell : (_bSlide ? BoardCell.CellTransType.Slide : BoardCell.CellTransType.None));
 	}
 
 	bool IsCellLive( BoardCell _cell )
@@ -1954,9 +1954,9 @@ public class BoardController : MonoBehaviour {
 		BoardCell cellNeighbour = null;
 		BoardTile tileDrop = BoardCommon.GetInstance().GetTile(idx);
 		BoardTile tilePortal = BoardCommon.GetInstance().GetPortal(idx);
-        if (tilePortal.m_PortalType >= PortalType.Out)
+        if (tilePortal.m_PortalType >= PortalType.Out1)
         {
-            int OutIdx = (int)tilePortal.m_PortalType - (int)PortalType.Out;
+            int OutIdx = (int)tilePortal.m_PortalType - (int)PortalType.Out1;
             int InIdx = BoardCommon.GetInstance().m_InPortals[OutIdx];
             BoardTile inTile = BoardCommon.GetInstance().GetTile(InIdx);
             if (!inTile.IsDraggable())
@@ -1988,7 +1988,7 @@ public class BoardController : MonoBehaviour {
 			{
 				break;
 			}
-			if (prevPortal.m_PortalType >= PortalType.Out)
+			if (prevPortal.m_PortalType >= PortalType.Out1)
 			{
 				bFindDropCell = false;
 				break;
@@ -2071,7 +2071,7 @@ public class BoardController : MonoBehaviour {
 		for(int nowRow = _row+1; bFindDropCell && nowRow < 9; nowRow ++) 
 		{
 			BoardTile tilePortalCheck = BoardCommon.GetInstance().GetPortal(_col, nowRow);
-			if (tilePortalCheck.m_PortalType >= PortalType.Out)
+			if (tilePortalCheck.m_PortalType >= PortalType.Out1)
 			{
 				bFindDropCell = false;
 				break;
@@ -2417,13 +2417,13 @@ public class BoardController : MonoBehaviour {
 		{
 			int nCell = pairCells[0];
 			BoardTile tile = BoardCommon.GetInstance().GetTile(nCell);
-			if(tile.m_tileType < TileType.MoveableBlockR0_r || tile.m_tileType > TileType.MoveableBlockDR0_r)
+			if(tile.m_tileType < TileType.MovingBlock1_0 || tile.m_tileType > TileType.MovingBlock2T_10)
 			{
 				pairCells.RemoveAt(0);
 				continue;
 			}
-			int type = (((int)tile.m_tileType) - (int)TileType.MoveableBlockR0_r) / 6;
-			BoardNeighborNames dir = (BoardNeighborNames)((((int)tile.m_tileType) - (int)TileType.MoveableBlockR0_r) % 6);
+			int type = (((int)tile.m_tileType) - (int)TileType.MovingBlock1_0) / 6;
+			BoardNeighborNames dir = (BoardNeighborNames)((((int)tile.m_tileType) - (int)TileType.MovingBlock1_0) % 6);
 			switch(type)
 			{
 			case 0:
@@ -2449,7 +2449,7 @@ public class BoardController : MonoBehaviour {
 						if(!tileChanged.UnInfectable())
 						{
 							bChangeTile = true;
-							tile = BoardCommon.GetInstance().ChangeTile(tile, (TileType)((int)TileType.MoveableBlockR0_r + (int)dir));
+							tile = BoardCommon.GetInstance().ChangeTile(tile, (TileType)((int)TileType.MovingBlock1_0 + (int)dir));
 						}
 					}
 				}
@@ -2505,8 +2505,8 @@ public class BoardController : MonoBehaviour {
 						if(!tileChanged2.UnInfectable())
 						{
 							bChangeTile2 = true;
-							tile = BoardCommon.GetInstance().ChangeTile(tile, (TileType)((int)TileType.MoveableBlockR0_r + 12 + (int)dir));
-							tile2 = BoardCommon.GetInstance().ChangeTile(tile2, (TileType)((int)TileType.MoveableBlockR0_r + 6 + (int)dir));
+							tile = BoardCommon.GetInstance().ChangeTile(tile, (TileType)((int)TileType.MovingBlock1_0 + 12 + (int)dir));
+							tile2 = BoardCommon.GetInstance().ChangeTile(tile2, (TileType)((int)TileType.MovingBlock1_0 + 6 + (int)dir));
 						}
 					}
 				}
@@ -2615,7 +2615,7 @@ public class BoardController : MonoBehaviour {
 
 	bool DestroyCellNo(BoardCell _cell,  bool _bNoFirst = false)
 	{
-		if( _cell && _cell.m_cellType == CellType.None)
+		if( _cell && _cell.m_cellType == CellType.No)
 		{
 			BoardCommon.GetInstance().SetCell(_cell.GetBoardIndex(), null);
 			if( ! _bNoFirst )
@@ -2736,7 +2736,7 @@ public class BoardController : MonoBehaviour {
 		for( int i = 0; i < m_DyingCells.Count; i++ )
 		{
 			BoardCell cell = m_DyingCells[i];
-			if(cell && cell.m_cellType != CellType.None)
+			if(cell && cell.m_cellType != CellType.No)
 			{
 				if( ! cell.CommandToDie(dieScore))
 				{
@@ -2761,7 +2761,7 @@ public class BoardController : MonoBehaviour {
 			{
 			case MapPreferences.MissionType.Color:
 				
-				int MissionTargetIdx = (int)_cell.m_cellType - (int)CellType.Red;
+				int MissionTargetIdx = (int)_cell.m_cellType - (int)CellType.Color1;
 				
 				if(MissionTargetIdx >= 0 && m_MissionItemCounts.Count > MissionTargetIdx )
 				{
@@ -2868,7 +2868,7 @@ public class BoardController : MonoBehaviour {
 		{
 			int idxComboSounds = m_comboCount > 8 ? 8 : m_comboCount;
 			
-			SoundManager.GetInstance().PlaySound(true, (SoundType)((int)SoundType.Sounds_Combo_1+idxComboSounds));
+			SoundManager.GetInstance().PlaySound(true, (SoundType)((int)SoundType.Sounds_Cell_Combo01+idxComboSounds));
 		}
 	}
 	

@@ -47,12 +47,12 @@ public class AskLivesPurchasePanel : PanelBase
         if (!ValidPanel ()) {
             return;
         }
-        if (PlayerData.GetInstance ().PlayerGold < ConstantObj.GoldItemPrices [(int)PlayerData.GoldItemType.Sting, _size]) {
+        if (PlayerData.GetInstance ().PlayerGold < ConstantObj.GoldItemPrices [(int)ConstantObj.ItemIndexes.Life, _size]) {
             PanelManager.GetInstance ().OnShowGoldPurchasePanel (true, true);
         }
         else {
             OnClickedExit ();
-            PlayerData.GetInstance ().BuyGoldItem (PlayerData.GoldItemType.Sting, _size);
+            PlayerData.GetInstance ().BuyGoldItem ((int)ConstantObj.ItemIndexes.Life, _size);
         }
     }
 

@@ -9,7 +9,7 @@ public class PanelBase : MonoBehaviour
 		m_PanelType = _type;
 	}
 	
-	public bool ValidPanel()
+	public virtual bool ValidPanel()
 	{
 		switch(m_PanelType)
 		{

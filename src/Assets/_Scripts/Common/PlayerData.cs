@@ -83,13 +83,13 @@ public class PlayerData : MonoBehaviour
 	{
 		if (m_bInited) return;
 		
-		m_bBgmMute = EncryptedPlayerPrefs.GetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.MuteBgmOn], 0) == 1;
+		m_bBgmMute = EncryptedPlayerPrefs.GetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.BgmMute], 0) == 1;
 		SoundManager.GetInstance().BgmMute(m_bBgmMute);
         
         
-		m_bEffectMute = EncryptedPlayerPrefs.GetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.MuteEffectOn], 0) == 1;
+		m_bEffectMute = EncryptedPlayerPrefs.GetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.EffectMute], 0) == 1;
 
-		m_bAlarmEnable = EncryptedPlayerPrefs.GetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.AlarmLife], 1) == 1;
+		m_bAlarmEnable = EncryptedPlayerPrefs.GetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.AlarmEnable], 1) == 1;
 
 		Lifes = EncryptedPlayerPrefs.GetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.Lifes], Lifes);
 		NextLifeUpTime = long.Parse(EncryptedPlayerPrefs.GetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.LifeUpTime], NextLifeUpTime.ToString()));
@@ -177,19 +177,19 @@ public class PlayerData : MonoBehaviour
 		this.m_bBgmMute = _bVal;
 		SoundManager.GetInstance().BgmMute(this.m_bBgmMute);
         
-		EncryptedPlayerPrefs.SetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.MuteBgmOn], this.m_bBgmMute ? 1 : 0);
+		EncryptedPlayerPrefs.SetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.BgmMute], this.m_bBgmMute ? 1 : 0);
 	}
 	
 	public void SetEffectMute(bool _bVal)
 	{
 		this.m_bEffectMute = _bVal;
-		EncryptedPlayerPrefs.SetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.MuteEffectOn], this.m_bEffectMute ? 1 : 0);
+		EncryptedPlayerPrefs.SetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.EffectMute], this.m_bEffectMute ? 1 : 0);
 	}
 	
 	public void SetAlarmEnable(bool _bVal)
 	{
 		this.m_bAlarmEnable = _bVal;
-		EncryptedPlayerPrefs.SetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.AlarmLife], this.m_bAlarmEnable ? 1 : 0);
+		EncryptedPlayerPrefs.SetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.AlarmEnable], this.m_bAlarmEnable ? 1 : 0);
 	}
 
 	public void SetPlayStore_Reviewed(bool _bVal)
@@ -524,7 +524,7 @@ public class PlayerData : MonoBehaviour
 	// EpisodePanel ===============================
 	public string GetLastMap()
 	{
-		m_strLatestMap = EncryptedPlayerPrefs.GetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.LatestMap], string.Empty);
+		m_strLatestMap = EncryptedPlayerPrefs.GetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.LastMap], string.Empty);
 		m_LastMapIndex = MapDataManager.GetInstance().GetMapIndex(m_strLatestMap);
 
 		// error
@@ -559,7 +559,7 @@ public class PlayerData : MonoBehaviour
 		if (current > m_LastMapIndex)
 		{
 			m_strLatestMap = _strMap;
-			EncryptedPlayerPrefs.SetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.LatestMap], m_strLatestMap);
+			EncryptedPlayerPrefs.SetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.LastMap], m_strLatestMap);
 			m_LastMapIndex = MapDataManager.GetInstance().GetMapIndex(m_strLatestMap);
 
 			m_strLatestEpisode = _strEp;
@@ -708,20 +708,20 @@ public class PlayerData : MonoBehaviour
 	
 	private void SetGateData()
 	{
-		EncryptedPlayerPrefs.SetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateMapStage], m_strProcessingGate);
-		EncryptedPlayerPrefs.SetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateQuestStage], m_strGateQuestStage);
+		EncryptedPlayerPrefs.SetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.ProcessingGate], m_strProcessingGate);
+		EncryptedPlayerPrefs.SetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateQuest], m_strGateQuestStage);
 		EncryptedPlayerPrefs.SetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateReachedTime], m_GateReachedTime.ToString());
 		EncryptedPlayerPrefs.SetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateLastUnlockTime], m_GateLastUnlockTime.ToString());
-		EncryptedPlayerPrefs.SetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateUnlockState], (int)m_GateState);
+		EncryptedPlayerPrefs.SetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateState], (int)m_GateState);
 	}
 	
 	public void GetGateData()
 	{
-		m_strProcessingGate = EncryptedPlayerPrefs.GetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateMapStage], m_strProcessingGate);
-		m_strGateQuestStage = EncryptedPlayerPrefs.GetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateQuestStage], m_strGateQuestStage);
+		m_strProcessingGate = EncryptedPlayerPrefs.GetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.ProcessingGate], m_strProcessingGate);
+		m_strGateQuestStage = EncryptedPlayerPrefs.GetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateQuest], m_strGateQuestStage);
 		m_GateReachedTime = long.Parse(EncryptedPlayerPrefs.GetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateReachedTime], "0"));
 		m_GateLastUnlockTime = long.Parse(EncryptedPlayerPrefs.GetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateLastUnlockTime], "0"));
-		m_GateState = (GateOpenState)EncryptedPlayerPrefs.GetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateUnlockState], 0);
+		m_GateState = (GateOpenState)EncryptedPlayerPrefs.GetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateState], 0);
 	}
 	
 	public string NextStageTime(bool _bForce = false)

@@ -150,7 +150,7 @@ public class GameController : MonoBehaviour {
 	bool SaveItemCounts(int _idx, int _count) {
 		if(PlayerData.GetInstance().PlayerItems[_idx]+_count < 0)	return false;
 		PlayerData.GetInstance().PlayerItems[_idx] += _count;
-		PlayerData.GetInstance().SetPlayerData((MapPreferences.MapPreferencesEnum)((int)MapPreferences.MapPreferencesEnum.Item_51 + _idx), PlayerData.GetInstance().PlayerItems[_idx]);
+		PlayerData.GetInstance().SetPlayerData((MapPreferences.MapPreferencesEnum)((int)MapPreferences.MapPreferencesEnum.Item0 + _idx), PlayerData.GetInstance().PlayerItems[_idx]);
 		return true;
 	}
 	
@@ -170,7 +170,7 @@ public class GameController : MonoBehaviour {
 		while (!BoardController.GetInstance().IsIdle() )	yield return new WaitForSeconds(0.1f);
 		PanelManager.GetInstance().OnShowItemPurchasePanel(true, _idx);
 		BoardController.GetInstance().OnShowPausePanel(true);
-		while(PanelManager.GetInstance().PanelCurrent != BasePanel.nID.ItemPurchase )
+		while(PanelManager.GetInstance().PanelCurrent != PanelType.ItemPurchase )
 			yield return new WaitForEndOfFrame();
 		BoardController.GetInstance().OnShowPausePanel(false);
 		GamePanel.GetInstance().RepaintItems();
@@ -274,11 +274,11 @@ public class GameController : MonoBehaviour {
 	            yield return new WaitForSeconds(0.1f);
 			break;
 		case ConstantObj.ItemIndexes.Switch:
-			while(CellSelected == null || BoardCell.IsColor(CellSelected.m_cellType)==false || CellSelected.m_bombType!=BombType.Empty || BoardCommon.GetInstance().GetTile(CellSelected).IsDraggable()==false)
+			while(CellSelected == null || BoardCell.IsColor(CellSelected.m_cellType)==false || CellSelected.m_bombType!=CellBombType.NONE || BoardCommon.GetInstance().GetTile(CellSelected).IsDraggable()==false)
 	            yield return new WaitForSeconds(0.1f);
 			break;
 		default:		//	CircleBomb, LineBomb, ColorBomb
-			while(CellSelected == null || BoardCell.IsColor(CellSelected.m_cellType)==false || CellSelected.m_bombType!=BombType.Empty)
+			while(CellSelected == null || BoardCell.IsColor(CellSelected.m_cellType)==false || CellSelected.m_bombType!=CellBombType.NONE)
 	            yield return new WaitForSeconds(0.1f);
 			break;
 		}

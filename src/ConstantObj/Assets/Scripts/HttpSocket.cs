@@ -39,7 +39,7 @@ public class HttpSocket : MonoBehaviour {
 		"/src/login2.php",
 	};
 	
-	private readonly string ServerUrl				= "http://203.0.113.10";
+	private readonly string ServerUrl				= System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:8080";
 	private readonly string DB_Address		= ConstantObj.g_bRealServer? "/app_ld2_real" : "/app_ld2";
 
 	private static HttpSocket	_instance;

@@ -140,6 +140,8 @@ public enum PortalType
 	Out14,
 	Out15,
 	Out16,
+	GoToRight,		// direction portals: label shown only in edit mode
+	GoToDownRight,
 };
 //----------*-*--
 
@@ -238,6 +240,8 @@ public enum TileType
 	MovingBlock2T_6,
 	MovingBlock2T_8,
 	MovingBlock2T_10,//38
+	ArrowDown,		// arrow tiles share m_pfTilePrefab[ArrowDown], turned -60 deg per step
+	ArrowTopLeft,
 
 
 };

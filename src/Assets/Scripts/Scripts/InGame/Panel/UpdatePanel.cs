@@ -15,7 +15,7 @@ public class UpdatePanel : PanelBase {
 
     void Awake()
     {
-        SetPanelType(PanelType.Expire);
+        SetPanelType(PanelType.Update);
 
         m_UpdateBtnYes = GameObject.Find("UpdateBtnYes").GetComponent<UIButton>();
         EventDelegate.Add(m_UpdateBtnYes.onClick, OnClickedUpdate);

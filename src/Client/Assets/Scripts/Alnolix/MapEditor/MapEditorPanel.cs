@@ -62,7 +62,7 @@ public class MapEditorPanel : MonoBehaviour
 	
 	List<UIToggle>	m_2CellTypeLists = new List<UIToggle>();
 	CellType		m_iSelCellType = CellType.None;
-	CellBombType	m_bombType = CellBombType.None;
+	CellBombType	m_bombType = CellBombType.NONE;
 
 // --------------------------------------------------------------
 // ------------------ Init -------------------------------------
@@ -366,10 +366,10 @@ public class MapEditorPanel : MonoBehaviour
 		MapDataManager.GetInstance().m_MapBombs.Clear();
 		for (int i=0; i<81; ++i)
 		{						
-			MapDataManager.GetInstance().m_MapTiles.Add((int)TileType.HiveNormal);
+			MapDataManager.GetInstance().m_MapTiles.Add((int)TileType.Normal);
 			MapDataManager.GetInstance().m_MapPortals.Add((int)PortalType.None);
-			MapDataManager.GetInstance().m_MapCells.Add((int)CellType.E);
-			MapDataManager.GetInstance().m_MapBombs.Add((int)CellBombType.None);
+			MapDataManager.GetInstance().m_MapCells.Add((int)CellType.Random);
+			MapDataManager.GetInstance().m_MapBombs.Add((int)CellBombType.NONE);
 		}
 		
 		BoardController.GetInstance().CreateTileFromTiletypes();
@@ -697,7 +697,7 @@ public class MapEditorPanel : MonoBehaviour
 
 	void GameCellClicked_Core(TileCellBase _Clicked)
 	{
-		if (m_iSelCellType == CellType.None && m_bombType == CellBombType.None)
+		if (m_iSelCellType == CellType.None && m_bombType == CellBombType.NONE)
 			return;
 
 		int	iBoardIdx = _Clicked.GetBoardIndex();

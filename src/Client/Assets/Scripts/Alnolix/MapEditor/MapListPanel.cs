@@ -32,7 +32,7 @@ public class MapListPanel : PanelBase
 		return _instance;
 	}
 	
-	public bool ValidPanel()
+	public override bool ValidPanel()
 	{
 		if (ConstantObj.Instance.m_bEditMode == true)
 			return true;
@@ -43,7 +43,7 @@ public class MapListPanel : PanelBase
 	// -----------------------------------------------------------------------------------
 	void Awake()
 	{
-		SetPanelType(PanelBase.PanelType.MapList);
+		SetPanelType(PanelType.MapList);
 
         m_MapListBtnClose = GameObject.Find("MapListBtnCancel").GetComponent<ClickEventButton>();
         m_MapListBtnClose.onClick += OnClickedClose;
@@ -95,7 +95,7 @@ public class MapListPanel : PanelBase
 		else
 		{
 			PanelManager.GetInstance().ShowHidePanel(m_PanelType, false);
-			PanelManager.GetInstance().ShowHidePanel(PanelBase.PanelType.Inventory, true);
+			PanelManager.GetInstance().ShowHidePanel(PanelType.Inventory, true);
 		}
     }
 	

@@ -1,0 +1,17 @@
+using System;
+using System.IO;
+using Xunit;
+
+// one engine, one game at a time
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+static class Play
+{
+	// the player on a scene, with a PlayerPrefs folder of its own
+	public static Player Start(string scene = "Load", int seed = 1)
+	{
+		string data = Path.Combine(Path.GetTempPath(), "honeyday-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(data);
+		return new Player(scene, seed, data);
+	}
+}
