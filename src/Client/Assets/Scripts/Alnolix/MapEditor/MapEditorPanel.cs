@@ -348,12 +348,13 @@ public class MapEditorPanel : MonoBehaviour
 		if (BoardCommon.GetInstance().m_PlayingState != BoardCommon.GameResultType.None)
 			return;
 		
+		if (CheckMapVariables() == false)
+			return;
+		
 		m_0MapRemake.isEnabled = m_BtnPlay.isEnabled = true;
 		m_BtnStop.isEnabled = false;
 		m_0MapFile_Save.isEnabled = true;
 
-		CheckMapVariables();
-		
 		MakeMap();
 	}
 
@@ -541,10 +542,12 @@ public class MapEditorPanel : MonoBehaviour
 
 	void	OnClickedScreenShot()
 	{
+		FileManager.GetInstance().ScreenShot(Application.persistentDataPath, m_0MapFileInput.value);
 	}
 	
 	void	OnClickedOpenFolder()
 	{
+		MapDataManager.ShowExplorerMapFolder();
 	}
 	
 	void	OnClickedBgm()
