@@ -8,7 +8,7 @@ public class ExpirePanel : PanelBase
 
 
 
-        UIButton BtnOk = GameObject.Find("UpdateBtnYes").GetComponent<UIButton>();
+        UIButton BtnOk = GameObject.Find("ExpirePanel/UpdateBtnYes").GetComponent<UIButton>();
         EventDelegate.Add(BtnOk.onClick, OnClickedOk);
 	}
 
