@@ -502,6 +502,7 @@ public class LobbyPanelVer3 : PanelBase
 			if ( _bGateCleared )
 			{
 				m_bGateCleared = true;
+				PlayerData.GetInstance().SetGateClear();
 			}
 			else if(	PlayerData.GetInstance().NextStateOnStageCleared() 
 				&&		PlayerData.GetInstance().m_GateState == PlayerData.GateOpenState.Lock2_Clear)
