@@ -50,7 +50,7 @@ public class FileManager : MonoBehaviour {
 			}
 			Directory.CreateDirectory(strPath);
 		}
-		strFileName = string.Format("{0}\\{1}{2}.png", strPath, _strPrefix, System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss"));
+		strFileName = string.Format("{0}/{1}{2}.png", strPath, _strPrefix, System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss"));
 		NeedCapture = true;
 	}
 
