@@ -1135,7 +1135,7 @@ public class BoardController : MonoBehaviour {
 					OnShowPausePanel(true);
 					
 					PanelManager.GetInstance().ShowHidePanel(PanelType.TimePurchase, true);
-					while(PanelManager.GetInstance().PanelCurrent != PanelType.None)
+					while(PanelManager.GetInstance().PanelCurrent != PanelType.Game)
 					{
 						yield return new WaitForEndOfFrame();
 					}
@@ -1154,7 +1154,7 @@ public class BoardController : MonoBehaviour {
 				{
 					OnShowPausePanel(true);
 					PanelManager.GetInstance().ShowHidePanel(PanelType.TurnPurchase, true);
-					while(PanelManager.GetInstance().PanelCurrent != PanelType.None)
+					while(PanelManager.GetInstance().PanelCurrent != PanelType.Game)
 					{
 						yield return new WaitForEndOfFrame();
 					}

@@ -170,7 +170,7 @@ public class GameController : MonoBehaviour {
 		while (!BoardController.GetInstance().IsIdle() )	yield return new WaitForSeconds(0.1f);
 		PanelManager.GetInstance().OnShowItemPurchasePanel(true, _idx);
 		BoardController.GetInstance().OnShowPausePanel(true);
-		while(PanelManager.GetInstance().PanelCurrent != PanelType.ItemPurchase )
+		while(PanelManager.GetInstance().PanelCurrent == PanelType.ItemPurchase )
 			yield return new WaitForEndOfFrame();
 		BoardController.GetInstance().OnShowPausePanel(false);
 		GamePanel.GetInstance().RepaintItems();
