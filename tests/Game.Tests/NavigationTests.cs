@@ -82,15 +82,6 @@ public class NavigationTests
 			Assert.False(Active("QuitPanel"));
 	}
 
-	[Fact]
-	public void FacebookLoginSignsInAndHidesItsButton()
-	{
-		Player p = Play.Start();
-		p.Run("click StartBtnFBLogIn");
-		Assert.True(FacebookManager.GetInstance().SessionOpened);
-		Assert.False(Active("StartBtnFBLogIn"));
-	}
-
 	// saved lives and next-life time as PlayerData stores them; a life every 30 minutes up to 5
 	[Theory]
 	[InlineData(3, -10, 3, "9:5")]

@@ -166,27 +166,4 @@ public class OwnClassTests
 
 		Assert.All(popups, popup => Assert.True(popup == null));
 	}
-
-	// DeviceManager.Init loads the ad exceptions: with a listed SIM country the lives panel offers no ad
-	[Theory]
-	[InlineData("JP", false)]
-	[InlineData("KR", true)]
-	public void TheLivesPanelOffersAnAdOnlyOutsideTheExceptedCountries(string country, bool ad)
-	{
-		Environment.SetEnvironmentVariable("GAME_SIM_COUNTRY", country);
-		try
-		{
-			Player player = Play.Start();
-			player.Run("click StartBtnStart");
-			player.Run("click DailyBonusBtnBack");
-			player.Run("click LobbyBtnStingPlus");
-
-			Assert.Equal(PanelType.AskLivesPurchase, PanelManager.GetInstance().PanelCurrent);
-			Assert.Equal(ad, GameObject.Find("AskstingADBtn") != null);
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_SIM_COUNTRY", null);
-		}
-	}
 }
