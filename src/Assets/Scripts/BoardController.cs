@@ -1006,7 +1006,7 @@ public class BoardController : MonoBehaviour {
 	
 	public void CellChangeToBomb(int _idx, BoardCell _cell, CellBombType _bombType)
 	{
-		if(_bombType >= CellBombType.LINE_BOMB)
+		if(_bombType >= CellBombType.LINE_V)
 		{
 			_cell.ChangeToLineBomb( _bombType );
 			MapDataManager.GetInstance().m_MapBombs[_idx] = (int)_bombType;
