@@ -57,7 +57,7 @@ public class ItemTests
 	[Theory]
 	[InlineData(1, "GameItemCircleBomb", "Color2/CIRCLE_BOMB")]
 	[InlineData(2, "GameItemLineBomb", "Color2/LINE_BOMB")]
-	[InlineData(3, "GameItemColorBomb", "DotBomb/NONE")]
+	[InlineData(3, "GameItemColorBomb", "DotBomb/DOT_BOMB")]
 	public void BombItemTurnsTheTappedColourCellIntoThatBomb(int item, string button, string bomb)
 	{
 		Player p = Stage("E01-1", item, 2);
