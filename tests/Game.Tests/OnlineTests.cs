@@ -215,7 +215,7 @@ public class OnlineTests : IDisposable
 		Assert.Empty(fb.m_Posts);
 
 		FacebookTest(p);
-		foreach (string name in new string[] { "Post", "Brag", "Invite", "Friend", "Friend2", "WriteScore" })
+		foreach (string name in new string[] { "Post", "Brag", "Invite", "InviteSuggest", "Friend", "Friend2", "WriteScore" })
 			p.Run("click LobbyBtnFacebook" + name);
 		p.Run("click LobbyFBinvite");
 
@@ -223,6 +223,7 @@ public class OnlineTests : IDisposable
 			"Facebook PostToMeWall: facebook post test",
 			"Facebook RequestBrag: Player | Unity3D Facebook Android | Request Brag!! | http://services.example/facebook/fb_192.png",
 			"Facebook InviteFriends: Facebook Android Invite Friend test",
+			"Facebook InviteFriends: Facebook Android Invite Friend test | suggested",
 			"Facebook RequestFriends:",
 			"Facebook RequestFriends2:",
 			"Facebook InviteFriends: Facebook Android Invite Friend test" }, fb.m_Posts);

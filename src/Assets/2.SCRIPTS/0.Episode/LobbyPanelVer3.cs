@@ -931,7 +931,7 @@ public class LobbyPanelVer3 : PanelBase
 		EventDelegate.Add(m_LobbyBtnFacebookInvite.onClick, new EventDelegate.Callback(OnClickedFacebookInviteNoSuggest) );
 		
 		m_LobbyBtnFacebookInviteSuggest = GameObject.Find("LobbyBtnFacebookInviteSuggest").GetComponent<UIButton>();
-		EventDelegate.Add(m_LobbyBtnFacebookInviteSuggest.onClick, new EventDelegate.Callback(OnClickedFacebookInviteNoSuggest) );
+		EventDelegate.Add(m_LobbyBtnFacebookInviteSuggest.onClick, new EventDelegate.Callback(OnClickedFacebookInviteSuggested) );
 		
 		m_LobbyBtnFacebookFriend2 = GameObject.Find("LobbyBtnFacebookFriend2").GetComponent<UIButton>();
 		EventDelegate.Add(m_LobbyBtnFacebookFriend2.onClick, new EventDelegate.Callback(OnClickedFacebookRequestFriends2) );
