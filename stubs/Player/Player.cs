@@ -198,13 +198,21 @@ public class Player
 		Engine.Frame();
 	}
 
-	// press on the cell, move the finger one cell toward neighbour DIR (BoardNeighborNames: 0 top, then clockwise) over a few frames, release
-	bool Drag(int index, int dir)
+	// the widget under the finger at that board cell, or null (said) when there is none
+	GameObject Touched(int index, out BoardCommon board)
 	{
-		BoardCommon board = Board(index);
+		board = Board(index);
 		GameObject touched = board == null ? null : HitObject(board, index);
 		if (board != null && touched == null)
 			Console.WriteLine("Error: nothing to touch at board cell " + index);
+		return touched;
+	}
+
+	// press on the cell, move the finger one cell toward neighbour DIR (BoardNeighborNames: 0 top, then clockwise) over a few frames, release
+	bool Drag(int index, int dir)
+	{
+		BoardCommon board;
+		GameObject touched = Touched(index, out board);
 		if (touched == null)
 			return false;
 		int next = board.GetNeighbourIndex(index, (BoardNeighborNames)dir);
@@ -226,10 +234,8 @@ public class Player
 	// press and release on the cell without moving: PlayerInput gets the touch, and NGUI sends OnClick to the touched widget
 	bool Tap(int index)
 	{
-		BoardCommon board = Board(index);
-		GameObject touched = board == null ? null : HitObject(board, index);
-		if (board != null && touched == null)
-			Console.WriteLine("Error: nothing to touch at board cell " + index);
+		BoardCommon board;
+		GameObject touched = Touched(index, out board);
 		if (touched == null)
 			return false;
 		Vector3 pos = ScreenPoint(board, index);
