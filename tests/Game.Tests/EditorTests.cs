@@ -252,10 +252,12 @@ public class EditorTests : IClassFixture<EditorDataFolder>
 	}
 
 	[Fact]
-	public void FolderButtonOpensTheExplorerOnTheMapFolder()
+	public void FolderButtonOpensTheMapFolder()
 	{
 		Player player = Play.Start("MapEditor");
-		Assert.Contains("'explorer.exe'", player.Run("click MapBtnFolder"));
+		string printed = player.Run("click MapBtnFolder");
+		Assert.Contains("OpenURL file://" + m_Maps + "/", printed);
+		Assert.DoesNotContain("[Error]", printed);
 	}
 
 	[Fact]

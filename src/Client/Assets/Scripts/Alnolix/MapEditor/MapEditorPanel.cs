@@ -547,7 +547,7 @@ public class MapEditorPanel : MonoBehaviour
 	
 	void	OnClickedOpenFolder()
 	{
-		MapDataManager.ShowExplorerMapFolder();
+		Application.OpenURL("file://" + MapDataManager.getResMapPath());
 	}
 	
 	void	OnClickedBgm()
@@ -677,7 +677,7 @@ public class MapEditorPanel : MonoBehaviour
 	
 	void	GameTileClicked_Core(TileCellBase _Clicked)
 	{
-		if ((int)m_iSelTileType < 0)
+		if (m_bSelIsPortal == false && (int)m_iSelTileType < 0)
 			return;
 		
 		int	idx = _Clicked.GetBoardIndex();
