@@ -226,7 +226,32 @@ public class NavigationTests
 		Assert.True(Active(shown));
 	}
 
-	// a server with a newer version than the app's: the Update panel
+	// the quit dialog, the gold panel and the success panel open over the current panel: the back key closes only them
+	[Theory]
+	[InlineData("QuitPanel", PanelType.Start, "StartPanel")]
+	[InlineData("GoldPurchasePanel", PanelType.Lobby, "LobbyPanel")]
+	[InlineData("SuccessPurchasePanel", PanelType.Inventory, "InventoryPanel")]
+	public void BackKeyClosesTheOverlayOnly(string overlay, PanelType under, string shown)
+	{
+		Player p = Play.Start();
+		if (under == PanelType.Start)
+			p.Run("click StartBtnExit");
+		else if (under == PanelType.Lobby)
+			Lobby(p).Run("click LobbyBtnGoldPlus");
+		else
+		{
+			Lobby(p).Run("click 1");
+			p.Run("click InvenItemButton0");
+			p.Run("click ItemPurchase1Btn");
+		}
+		Assert.True(Active(overlay));
+		p.Run("key escape");
+		Assert.False(Active(overlay));
+		Assert.Equal(under, Current);
+		Assert.True(Active(shown));
+	}
+
+	// a server with a newer version than the app's (an empty setting is the default version): the Update panel
 	[Theory]
 	[InlineData("UpdateBtnYes")]
 	[InlineData("UpdateBtnNo")]
@@ -235,6 +260,7 @@ public class NavigationTests
 		GameServer server = new GameServer(0, "9.0.0");
 		server.Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + server.Port);
+		Environment.SetEnvironmentVariable("GAME_VERSION_NAME", "");
 		try
 		{
 			Player p = Play.Start();
@@ -246,6 +272,7 @@ public class NavigationTests
 		finally
 		{
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+			Environment.SetEnvironmentVariable("GAME_VERSION_NAME", null);
 			server.Stop();
 		}
 	}

@@ -364,6 +364,17 @@ public class PanelManager : MonoBehaviour
 	
 	public void MoveBack()
 	{
+		// 오버레이 패널은 PanelCurrent를 바꾸지 않으므로 위에 있는 것부터 먼저 닫는다
+		if (m_SuccessPurchasePanel.activeSelf || m_GoldPurchasePanel.activeSelf || m_QuitPanel.activeSelf)
+		{
+			if (m_SuccessPurchasePanel.activeSelf)
+				OnShowSuccessPurchasePanel(false);
+			else if (m_GoldPurchasePanel.activeSelf)
+				OnShowGoldPurchasePanel(false);
+			else
+				OnShowQuitPanel(false);
+			return;
+		}
 		switch(PanelCurrent)
 		{
 		case PanelType.Option:

@@ -26,8 +26,10 @@ public class DeviceManager : MonoBehaviour
 
 	void Awake()
 	{
-		// 앱 버전 (비어 있으면 업데이트 확인을 하지 않는다 : PC/에디터)
-		m_strVersionName = Environment.GetEnvironmentVariable("GAME_VERSION_NAME") ?? "1.0.0";
+		// 앱 버전 : 단말의 버전은 비어 있지 않다
+		m_strVersionName = Environment.GetEnvironmentVariable("GAME_VERSION_NAME");
+		if (string.IsNullOrEmpty(m_strVersionName))
+			m_strVersionName = "1.0.0";
 		m_strSimCountry = Environment.GetEnvironmentVariable("GAME_SIM_COUNTRY") ?? "KR";
 
 		// 단말 ID : 처음 실행할 때 만들어서 저장해 둔다.
