@@ -279,6 +279,11 @@ public class ItemTests
 		Assert.Equal(1000 - ConstantObj.GoldItemPrices[time ? 8 : 7, 0], Gold);
 		Assert.Equal(PanelType.Game, Panel);
 		Assert.True(BoardController.GetInstance().IsUIButtonEnable());
+		p.Run("wait 3");
+		// play goes on as Playing: the bought seconds count down, the last-moves warning shows
+		Assert.Equal(BoardCommon.GameResultType.Playing, BoardCommon.GetInstance().m_PlayingState);
+		Assert.Equal(time ? "6" : "5", Label("GameLabelTime"));
+		Assert.Equal(!time, Active("GameTurnHighlight"));
 	}
 
 	[Theory]

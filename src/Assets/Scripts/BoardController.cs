@@ -1143,6 +1143,7 @@ public class BoardController : MonoBehaviour {
 					if(m_fTimeRemain > 0)
 					{
 						m_fTimeRemain++;
+						BoardCommon.GetInstance().m_PlayingState = BoardCommon.GameResultType.Playing;
 						showEnd = false;
 						m_boardPlayStep = BoardPlayStep.MATCH_NORMAL;
 					}
@@ -1162,6 +1163,7 @@ public class BoardController : MonoBehaviour {
 					if(m_iTurnLeft > 0)
 					{
 						m_iTurnLeft++;
+						BoardCommon.GetInstance().m_PlayingState = BoardCommon.GameResultType.Playing;
 						showEnd = false;
 						m_boardPlayStep = BoardPlayStep.MATCH_NORMAL;
 					}
