@@ -1,4 +1,4 @@
-// Stand-in for the Facebook sign-in plugin (not rebuilt): a session for a local user (env FACEBOOK_USER_ID / FACEBOOK_USER_NAME), scores kept here, posts printed.
+// Stand-in for the Facebook sign-in plugin (not rebuilt): a session for a local user (env FACEBOOK_USER_ID / FACEBOOK_USER_NAME), every user's score kept in a file on the device and handed to the lobby at sign-in, posts printed.
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,6 +16,7 @@ public class FacebookManager : MonoBehaviour
 	public string MyFacebookId { get { return System.Environment.GetEnvironmentVariable("FACEBOOK_USER_ID") ?? "100001"; } }
 	public string MyFacebookName { get { return System.Environment.GetEnvironmentVariable("FACEBOOK_USER_NAME") ?? "Player"; } }
 	public Texture2D MyPicTex { get { return m_MyPicTex; } }
+	private string ScoresPath { get { return System.IO.Path.Combine(Application.persistentDataPath, "FacebookScores.txt"); } }
 
 	public static FacebookManager GetInstance()
 	{
@@ -39,6 +40,16 @@ public class FacebookManager : MonoBehaviour
 	void Awake()
 	{
 		DontDestroyOnLoad(gameObject);
+		// the users who signed in on this device before: one id/name/stage a line
+		if (System.IO.File.Exists(ScoresPath))
+		{
+			foreach (string line in System.IO.File.ReadAllLines(ScoresPath))
+			{
+				string[] fields = line.Split('/');
+				if (fields.Length == 3)
+					m_Scores[fields[0]] = new string[] { fields[1], fields[2] };
+			}
+		}
 	}
 
 	public void InitFacebook()
@@ -51,6 +62,7 @@ public class FacebookManager : MonoBehaviour
 		m_bSessionOpened = true;
 		Debug.Log("Facebook Login: " + MyFacebookId + " " + MyFacebookName);
 		UpdateLoginHooks();
+		ReadAllScore();
 		StartCoroutine(LoadMyPicture());
 	}
 
@@ -96,6 +108,7 @@ public class FacebookManager : MonoBehaviour
 			return;
 		}
 		m_Scores[MyFacebookId] = new string[] { MyFacebookName, stage };
+		System.IO.File.WriteAllLines(ScoresPath, ScoreEntries());
 		Debug.Log("Facebook WriteScore: " + MyFacebookId + "/" + MyFacebookName + "/" + stage);
 	}
 
@@ -106,14 +119,19 @@ public class FacebookManager : MonoBehaviour
 			Debug.Log("Facebook ReadAllScore: no session");
 			return;
 		}
+		string data = string.Join(",", ScoreEntries().ToArray());
+		Debug.Log("Facebook ReadAllScore: " + data);
+		PanelManager.GetInstance().m_LobbyScript.FacebookUserStages(data);
+	}
+
+	private List<string> ScoreEntries()
+	{
 		List<string> entries = new List<string>();
 		foreach (KeyValuePair<string, string[]> score in m_Scores)
 		{
 			entries.Add(score.Key + "/" + score.Value[0] + "/" + score.Value[1]);
 		}
-		string data = string.Join(",", entries.ToArray());
-		Debug.Log("Facebook ReadAllScore: " + data);
-		PanelManager.GetInstance().m_LobbyScript.FacebookUserStages(data);
+		return entries;
 	}
 
 	public void PostToMeWall(string message)

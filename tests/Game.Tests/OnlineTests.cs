@@ -22,6 +22,7 @@ public class OnlineTests : IDisposable
 			m_Server.Stop();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
 		Environment.SetEnvironmentVariable("GAME_VERSION_NAME", null);
+		Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", null);
 	}
 
 	static Player Lobby(Player p = null)
@@ -251,6 +252,23 @@ public class OnlineTests : IDisposable
 			Assert.NotNull(GameObject.Find("E01/1/LobbyUserIcon(Clone)/frame" + i + "/Border/Picture").GetComponent<UITexture>().mainTexture);
 		Assert.NotNull(GameObject.Find("E01/2/LobbyUserIcon(Clone)/frame0/Border/Picture").GetComponent<UITexture>().mainTexture);
 		Assert.Null(GameObject.Find("E01/2/LobbyUserIcon(Clone)/frame1"));
+	}
+
+	// a score written on this device reaches the next user's lobby at sign-in: the friend's icon on the friend's stage
+	[Fact]
+	public void SignInHandsTheScoresOfEarlierUsersToTheLobby()
+	{
+		Serve();
+		Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", "201");
+		Player p = Play.Start();
+		p.Run("click StartBtnFBLogIn");
+		UseLife(Lobby(p));
+
+		Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", "202");
+		p = new Player("Load", 1, Application.persistentDataPath);
+		p.Run("click StartBtnFBLogIn");
+		p.Run("click StartBtnStart");
+		Assert.NotNull(GameObject.Find("E01/1/LobbyUserIcon(Clone)/frame0/Border/Picture").GetComponent<UITexture>().mainTexture);
 	}
 
 	[Fact]
