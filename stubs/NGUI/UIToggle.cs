@@ -10,7 +10,6 @@ public class UIToggle : MonoBehaviour
 
 	public int group = 0;
 	public bool startsActive = false;
-	public bool optionCanBeNone = false;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	bool m_bActive = true;
@@ -23,7 +22,7 @@ public class UIToggle : MonoBehaviour
 		{
 			if (!m_bStarted)
 				startsActive = value;
-			else if (group == 0 || value || optionCanBeNone)
+			else if (group == 0 || value)
 				Set(value);
 		}
 	}

@@ -4,7 +4,6 @@ namespace UnityEngine
 	public class Animation : Behaviour
 	{
 		public float length;
-		public bool playAutomatically = true;
 		bool m_playing;
 		double m_startTime;
 
@@ -26,8 +25,7 @@ namespace UnityEngine
 
 		void OnEnable()
 		{
-			if (playAutomatically)
-				Play();
+			Play();
 		}
 	}
 

@@ -11,7 +11,7 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static bool s_down, s_up, s_held;
+		static bool s_down, s_up;
 		static Vector3 s_mousePosition;
 		static List<KeyCode> s_keysUp = new List<KeyCode>();
 
@@ -24,17 +24,12 @@ namespace UnityEngine
 
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && s_up; }
-		public static bool GetMouseButton(int button) { return button == 0 && s_held; }
 		public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
 
 		public static void SetMouse(bool down, bool up, Vector3 position)
 		{
 			s_down |= down;
 			s_up |= up;
-			if (down)
-				s_held = true;
-			if (up)
-				s_held = false;
 			s_mousePosition = position;
 		}
 
@@ -52,7 +47,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			EndFrame();
-			s_held = false;
 			s_mousePosition = Vector3.zero;
 			multiTouchEnabled = true;
 		}

@@ -23,13 +23,10 @@ namespace UnityEngine
 	{
 		static uint[] s_crcTable;
 
-		public TextureFormat format { get; private set; }
-
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
 		}
 
 		internal void Resize(int width, int height)

@@ -91,12 +91,6 @@ namespace UnityEngine
 			set { m_localScale = value; }
 		}
 
-		public Quaternion localRotation
-		{
-			get { return m_localRotation; }
-			set { m_localRotation = value; }
-		}
-
 		public Quaternion rotation
 		{
 			get { return m_localRotation; }

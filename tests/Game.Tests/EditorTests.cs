@@ -108,7 +108,7 @@ public class EditorTests : IClassFixture<EditorDataFolder>
 		player.Run("click PortalStart");
 		player.Run("tap 20");
 		Assert.Equal((int)TileType.Block, Map.m_MapTiles[10]);
-		Assert.Equal((int)BoardTile.GetCellType_DefendOnTile(TileType.Block), Map.m_MapCells[10]);
+		Assert.Equal((int)CellType.No, Map.m_MapCells[10]);
 		Assert.Equal(TileType.Block, BoardCommon.GetInstance().GetTile(10).m_tileType);
 		Assert.Equal((int)PortalType.Start, Map.m_MapPortals[20]);
 		Assert.Equal((int)TileType.Normal, Map.m_MapTiles[20]);

@@ -40,9 +40,7 @@ public class GateTests
 
 	static Player Lobby(string _dir)
 	{
-		Player p = new Player("Load", 1, _dir);
-		p.Run("click StartBtnStart");
-		return p;
+		return Play.Lobby(new Player("Load", 1, _dir));
 	}
 
 	// starts the stage in the inventory, makes the first move and waits for the result
@@ -254,9 +252,9 @@ public class GateTests
 
 	// the saved stamp: the day before keeps counting; past the 30-day end it starts over at day 1
 	[Theory]
-	[InlineData(1, 3, 29, 4)]
-	[InlineData(40, 11, 20, 1)]
-	public void DailyBonusStampFollowsTheSavedDays(int _daysAgo, int _stampOn, int _endAfter, int _dayNow)
+	[InlineData(1, 3, 29, 4, "28")]
+	[InlineData(40, 11, 20, 1, "30")]
+	public void DailyBonusStampFollowsTheSavedDays(int _daysAgo, int _stampOn, int _endAfter, int _dayNow, string _daysLeft)
 	{
 		string dir = Saved("E01-1", 0, false);
 		DateTime last = DateTime.Now.AddDays(-_daysAgo);
@@ -264,12 +262,12 @@ public class GateTests
 		Set(MapPreferences.MapPreferencesEnum.DailyStampDayofyear, last.DayOfYear);
 		Set(MapPreferences.MapPreferencesEnum.DailyStampOn, _stampOn);
 		Set(MapPreferences.MapPreferencesEnum.DailyStampEndDay, last.DayOfYear + _endAfter);
-		Lobby(dir);
+		new Player("Load", 1, dir).Run("click StartBtnStart");
 
 		Assert.Equal(PanelType.DailyBonus, Current);
 		Assert.Equal(_dayNow, Data.DailyStampOn);
 		Assert.Equal(1, Data.PlayerItems[ConstantObj.DailyBonusItem[_dayNow - 1]]);
-		Assert.Equal(Data.GetRemainedDay().ToString(), GameObject.Find("DailyBonusLabelDayLeft").GetComponent<UILabel>().text);
+		Assert.Equal(_daysLeft, GameObject.Find("DailyBonusLabelDayLeft").GetComponent<UILabel>().text);
 	}
 
 	[Theory]

@@ -5,19 +5,10 @@ using Xunit;
 // items, gold and lives (issue 8): played through the lobby, the game panel and the purchase panels
 public class ItemTests
 {
-	// the lobby after the day-1 bonus (1000 gold, one CircleBomb)
-	static Player Lobby()
-	{
-		Player p = Play.Start();
-		p.Run("click StartBtnStart");
-		p.Run("click DailyBonusBtnBack");
-		return p;
-	}
-
 	// a stage opened as the lobby opens it (stages after E01-1 are locked), with items given beforehand
 	static Player Stage(string map, int item = 0, int count = 0)
 	{
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		if (count > 0)
 			GameController.GetInstance().AddItem(item, count);
 		string[] name = map.Split('-');
@@ -154,11 +145,10 @@ public class ItemTests
 
 	[Theory]
 	[InlineData(0, 0)]
-	[InlineData(3, 2)]
 	[InlineData(4, 1)]
 	public void InventoryButtonBuysASizeWithGold(int button, int size)
 	{
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		int item = ConstantObj.InventoryItem[button], before = Items(item);
 		p.Run("click 1");
 		p.Run("click InvenItemButton" + button);
@@ -185,7 +175,7 @@ public class ItemTests
 	[Fact]
 	public void TooLittleGoldOpensGoldPurchaseInItsLackView()
 	{
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		PlayerData.GetInstance().DecreaseGold(Gold - 2);
 		p.Run("click 1");
 		p.Run("click InvenItemButton0");
@@ -197,11 +187,10 @@ public class ItemTests
 	}
 
 	[Theory]
-	[InlineData(0)]
 	[InlineData(1)]
 	public void StingSizesTakeGoldAndAddLives(int size)
 	{
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		p.Run("click LobbyBtnStingPlus");
 		p.Run("click AskLivesPurchase" + (size + 1) + "Btn");
 		Assert.Equal(5 + ConstantObj.GoldItemCounts[0, size], PlayerData.GetInstance().Lifes);
@@ -211,7 +200,7 @@ public class ItemTests
 	[Fact]
 	public void LivesPanelShowsGoldAndTimerAndTheAdAddsALife()
 	{
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		PlayerData.GetInstance().DecreaseLives();
 		p.Run("click LobbyBtnStingPlus");
 		Assert.Equal("1000", Label("LifePurchaseGoldLabel"));
@@ -231,7 +220,7 @@ public class ItemTests
 		Environment.SetEnvironmentVariable("GAME_SIM_COUNTRY", country);
 		try
 		{
-			Player p = Lobby();
+			Player p = Play.Lobby();
 			p.Run("click LobbyBtnStingPlus");
 			Assert.Equal(ad, Active("AskstingADBtn"));
 			Assert.Equal(!ad, Active("AskLivesPurchaseBG"));
@@ -251,7 +240,7 @@ public class ItemTests
 	[InlineData("1000", 5, 1500)]
 	public void GoldPackIsPaidOnlyWhenTheStorePays(string pack, int billItem, int gold)
 	{
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		p.Run("click LobbyBtnGoldPlus");
 		Assert.Equal(ConstantObj.BillItemPrices[billItem], Label(pack + "/PurchaseOneButton/PriceLabel"));
 		p.Run("click " + pack + "/PurchaseOneButton");

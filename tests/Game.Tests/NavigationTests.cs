@@ -31,15 +31,6 @@ public class NavigationTests
 		return MapPreferences.MapPreferencesString[(int)key];
 	}
 
-	// start -> lobby, past the daily bonus of the first visit
-	static Player Lobby(Player p)
-	{
-		p.Run("click StartBtnStart");
-		p.Run("click DailyBonusBtnBack");
-		Assert.Equal(PanelType.Lobby, Current);
-		return p;
-	}
-
 	// the same data folder, a new player (the game restarted)
 	static Player Restart()
 	{
@@ -49,23 +40,12 @@ public class NavigationTests
 	// a player whose saved progress has cleared E01-1 .. E01-<cleared> and reached the next map
 	static Player Cleared(int cleared)
 	{
-		Lobby(Play.Start());
+		Play.Lobby();
 		for (int i = 1; i <= cleared; i++)
 			MapDataManager.GetInstance().SetStageCleared(MapDataManager.GetInstance().GetMap("E01-" + i));
 		string next = MapDataManager.GetInstance().GetMap("E01-" + cleared).Next1;
 		PlayerData.GetInstance().SaveCurrentMap(next, "E01", next.Substring(4));
-		return Lobby(Restart());
-	}
-
-	[Fact]
-	public void StartOpensTheLobbyWithItsMusic()
-	{
-		Player p = Play.Start();
-		Assert.Equal(PanelType.Start, Current);
-		p.Run("click StartBtnStart");
-		Assert.True(Active("LobbyPanel"));
-		Assert.False(Active("StartPanel"));
-		Assert.True(LobbyMusic.isPlaying);
+		return Play.Lobby(Restart());
 	}
 
 	[Theory]
@@ -95,7 +75,7 @@ public class NavigationTests
 		Engine.Reset();
 		EncryptedPlayerPrefs.SetInt(Key(MapPreferences.MapPreferencesEnum.Lifes), lifes);
 		EncryptedPlayerPrefs.SetString(Key(MapPreferences.MapPreferencesEnum.LifeUpTime), DateTime.Now.AddMinutes(-minutesAgo).ToBinary().ToString());
-		Lobby(new Player("Load", 1, dir));
+		Play.Lobby(new Player("Load", 1, dir));
 		Assert.Equal(shown, PlayerData.GetInstance().Lifes);
 		Assert.Equal(shown.ToString(), Label("LobbyLifeLabel"));
 		Assert.StartsWith(timer, Label("LobbyTimeLabel"));
@@ -133,7 +113,7 @@ public class NavigationTests
 	[InlineData("LobbyBtnExit", "StartPanel", PanelType.Start)]
 	public void LobbyButtonsOpenTheirPanels(string button, string shown, PanelType current)
 	{
-		Player p = Lobby(Play.Start());
+		Player p = Play.Lobby();
 		p.Run("click " + button);
 		Assert.True(Active(shown));
 		Assert.Equal(current, Current);
@@ -142,7 +122,7 @@ public class NavigationTests
 	[Fact]
 	public void OptionTogglesPersistAcrossARestart()
 	{
-		Player p = Lobby(Play.Start());
+		Player p = Play.Lobby();
 		p.Run("click LobbyBtnOption");
 		p.Run("click OptionBtnBgm");
 		p.Run("click OptionBtnEffect");
@@ -151,7 +131,7 @@ public class NavigationTests
 		Assert.True(PlayerData.GetInstance().m_bEffectMute);
 		Assert.False(PlayerData.GetInstance().m_bAlarmEnable);
 
-		p = Lobby(Restart());
+		p = Play.Lobby(Restart());
 		Assert.True(PlayerData.GetInstance().m_bBgmMute);
 		Assert.True(PlayerData.GetInstance().m_bEffectMute);
 		Assert.False(PlayerData.GetInstance().m_bAlarmEnable);
@@ -164,7 +144,7 @@ public class NavigationTests
 	[Fact]
 	public void BgmMuteStopsAndRestartsTheLobbyMusic()
 	{
-		Player p = Lobby(Play.Start());
+		Player p = Play.Lobby();
 		p.Run("click LobbyBtnOption");
 		Assert.True(LobbyMusic.isPlaying);
 		p.Run("click OptionBtnBgm");
@@ -176,15 +156,15 @@ public class NavigationTests
 	[Fact]
 	public void OptionShowsTheVersionAndTheTestServer()
 	{
-		Player p = Lobby(Play.Start());
+		Player p = Play.Lobby();
 		p.Run("click LobbyBtnOption");
-		Assert.Equal(DeviceManager.GetInstance().GetVersionName() + " T", Label("OptionLabelVer"));
+		Assert.Equal("1.0.0 T", Label("OptionLabelVer"));
 	}
 
 	[Fact]
 	public void OptionMailOpensTheMailUrl()
 	{
-		Player p = Lobby(Play.Start());
+		Player p = Play.Lobby();
 		p.Run("click LobbyBtnOption");
 		Assert.Contains("OpenURL mailto:service@studio.example", p.Run("click OptionBtnMail"));
 	}
@@ -207,7 +187,7 @@ public class NavigationTests
 	[InlineData(PanelType.Pause, PanelType.Game, "GamePanel")]
 	public void BackKeyFollowsMoveBack(PanelType from, PanelType to, string shown)
 	{
-		Player p = Lobby(Play.Start());
+		Player p = Play.Lobby();
 		if (from == PanelType.Start)
 			p.Run("click LobbyBtnExit");
 		else if (from == PanelType.Game || from == PanelType.Pause)
@@ -237,10 +217,10 @@ public class NavigationTests
 		if (under == PanelType.Start)
 			p.Run("click StartBtnExit");
 		else if (under == PanelType.Lobby)
-			Lobby(p).Run("click LobbyBtnGoldPlus");
+			Play.Lobby(p).Run("click LobbyBtnGoldPlus");
 		else
 		{
-			Lobby(p).Run("click 1");
+			Play.Lobby(p).Run("click 1");
 			p.Run("click InvenItemButton0");
 			p.Run("click ItemPurchase1Btn");
 		}

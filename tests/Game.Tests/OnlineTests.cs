@@ -25,14 +25,6 @@ public class OnlineTests : IDisposable
 		Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", null);
 	}
 
-	static Player Lobby(Player p = null)
-	{
-		p = p ?? Play.Start();
-		p.Run("click StartBtnStart");
-		p.Run("click DailyBonusBtnBack");
-		return p;
-	}
-
 	static string UseLife(Player p)
 	{
 		return p.Run("click E01/1") + p.Run("click InvenBtnStart") + p.Run("wait 2");
@@ -81,7 +73,7 @@ public class OnlineTests : IDisposable
 	public void UsingALifeLogsInFirstThenSavesTheLatestEpisodeAndStage()
 	{
 		Serve();
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		Assert.False(HttpSocket.GetInstance().Loggined);
 
 		string log = UseLife(p);
@@ -96,7 +88,7 @@ public class OnlineTests : IDisposable
 	public void ItemsSavedOnTheServerComeBackOnTheNextStart()
 	{
 		Serve();
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		UseLife(p);
 		GameController.GetInstance().SaveRewordCounts("3", "2");
 		p.Run("wait 0.1");
@@ -104,7 +96,7 @@ public class OnlineTests : IDisposable
 		Assert.True(HttpSocket.GetInstance().AttentionTime > 0);
 
 		// the same device starts again: its items are read from the server
-		p = Lobby(new Player("Load", 1, Application.persistentDataPath));
+		p = Play.Lobby(new Player("Load", 1, Application.persistentDataPath));
 		UseLife(p);
 		Assert.Equal(0, HttpSocket.GetInstance().m_Items[3]);
 		GameController.GetInstance().GetItems();
@@ -120,7 +112,7 @@ public class OnlineTests : IDisposable
 		// another device has saved a better score
 		Post("login2", "other");
 		Post("save_data", "U000001,900000000,,7");
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		ClearE01_1(p);
 		Assert.Equal(PanelType.Result, PanelManager.GetInstance().PanelCurrent);
 		int score = BoardController.GetInstance().m_totalscore;
@@ -142,7 +134,7 @@ public class OnlineTests : IDisposable
 	public void AFailingRequestIsLoggedAndPlayGoesOn()
 	{
 		Serve();
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		m_Server.Stop();
 		m_Server = null;
 
@@ -176,7 +168,7 @@ public class OnlineTests : IDisposable
 	public void FacebookTestButtonShowsAndHidesTheTestButtons()
 	{
 		Serve();
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		FacebookTest(p);
 		foreach (string name in TestButtons)
 			Assert.NotNull(GameObject.Find("LobbyBtnFacebook" + name));
@@ -195,7 +187,7 @@ public class OnlineTests : IDisposable
 		Assert.True(FacebookManager.GetInstance().SessionOpened);
 		Assert.Null(GameObject.Find("StartBtnFBLogIn"));
 
-		Lobby(p);
+		Play.Lobby(p);
 		Assert.NotNull(GameObject.Find("EpisodeMyIcon/Frame/Mask/Picture").GetComponent<UITexture>().mainTexture);
 		FacebookTest(p);
 		p.Run("click LobbyBtnFacebookLogout");
@@ -209,7 +201,7 @@ public class OnlineTests : IDisposable
 	public void FacebookButtonsReachTheSignInWithTheirTexts()
 	{
 		Serve();
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		FacebookManager fb = FacebookManager.GetInstance();
 		p.Run("click LobbyFBinvite");
 		Assert.True(fb.SessionOpened);
@@ -236,7 +228,7 @@ public class OnlineTests : IDisposable
 	public void ReadScorePlacesUpToThreeFriendIconsOnTheirStagesWithTheirPictures()
 	{
 		Serve();
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		Dictionary<string, string[]> scores = FacebookManager.GetInstance().m_Scores;
 		foreach (string id in new string[] { "201", "202", "203", "204" })
 			scores[id] = new string[] { "Friend" + id, "1" };
@@ -262,7 +254,7 @@ public class OnlineTests : IDisposable
 		Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", "201");
 		Player p = Play.Start();
 		p.Run("click StartBtnFBLogIn");
-		UseLife(Lobby(p));
+		UseLife(Play.Lobby(p));
 
 		Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", "202");
 		p = new Player("Load", 1, Application.persistentDataPath);
@@ -275,7 +267,7 @@ public class OnlineTests : IDisposable
 	public void ResultShareAsksToSignInThenBragsThePostOfTheMap()
 	{
 		Serve();
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		ClearE01_1(p);
 		p.Run("click Chest0/button");
 		p.Run("wait 1");
@@ -299,7 +291,7 @@ public class OnlineTests : IDisposable
 		EncryptedPlayerPrefs.SetString(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.ProcessingGate], "E01-G");
 		EncryptedPlayerPrefs.SetInt(MapPreferences.MapPreferencesString[(int)MapPreferences.MapPreferencesEnum.GateState], (int)PlayerData.GateOpenState.Lock2_Clear);
 		Serve();
-		Player p = Lobby(new Player("Load", 1, dir));
+		Player p = Play.Lobby(new Player("Load", 1, dir));
 		PanelManager.GetInstance().ShowHidePanel(PanelType.NewChapter, true);
 		FacebookManager fb = FacebookManager.GetInstance();
 		p.Run("click NewchapterFBShareBtn");
@@ -314,7 +306,7 @@ public class OnlineTests : IDisposable
 	public void CaptureSavesAScreenshotPngAndPostsIt()
 	{
 		Serve();
-		Player p = Lobby();
+		Player p = Play.Lobby();
 		FacebookTest(p);
 		p.Run("click LobbyBtnFacebookCapture");
 

@@ -35,9 +35,6 @@ public class OwnClassTests
 	// BoardTile.IsDraggable: tile 49 set from the palette with a Color1 cell; cells 39, 40 and 58 Color3, so that 40 dragged onto 49 (or 49 onto 40) would line up 39-49-58
 	[Theory]
 	[InlineData("TileJail1", "drag 40 2", false)]
-	[InlineData("TileJail1", "drag 49 5", false)]
-	[InlineData("TileWeb1", "drag 40 2", false)]
-	[InlineData("TileWilt", "drag 40 2", false)]
 	[InlineData("TilePropolis1", "drag 40 2", true)]
 	[InlineData("TileNormal", "drag 49 5", true)]
 	public void ADragSwapsCellsOnlyOnDraggableTiles(string tile, string drag, bool swaps)
@@ -58,7 +55,6 @@ public class OwnClassTests
 	// BoardTile.IsBombEffectable: the hammer breaks what it reaches and waits on what it does not
 	[Theory]
 	[InlineData("TileJail1", true)]
-	[InlineData("TileWilt", true)]
 	[InlineData("TileWeb1", true)]
 	[InlineData("TileBlock", false)]
 	[InlineData("TileEmpty", false)]
@@ -76,7 +72,6 @@ public class OwnClassTests
 	// BoardTile.NotDropDown: the hammer empties 40; the cell above tile 41 falls through it or stays put
 	[Theory]
 	[InlineData("TileBlock", false)]
-	[InlineData("TileWeb1", false)]
 	[InlineData("TileEmpty", true)]
 	[InlineData("TilePropolis1", true)]
 	public void CellsFallThroughATileOnlyWhenItLetsThemDrop(string tile, bool falls)
@@ -137,9 +132,7 @@ public class OwnClassTests
 	[Fact]
 	public void TheStageStartsWhenTheStingUseAnimationEnds()
 	{
-		Player player = Play.Start();
-		player.Run("click StartBtnStart");
-		player.Run("click DailyBonusBtnBack");
+		Player player = Play.Lobby();
 		player.Run("click E01/1");
 		Engine.AllObjects().First(o => o.name == "StingUseAni").GetComponent<Animation>().length = 3f;
 

@@ -14,4 +14,14 @@ static class Play
 		Directory.CreateDirectory(data);
 		return new Player(scene, seed, data);
 	}
+
+	// start -> lobby, past the daily bonus of the day's first visit
+	public static Player Lobby(Player p = null)
+	{
+		p = p ?? Start();
+		p.Run("click StartBtnStart");
+		if (PanelManager.GetInstance().PanelCurrent == PanelType.DailyBonus)
+			p.Run("click DailyBonusBtnBack");
+		return p;
+	}
 }

@@ -13,10 +13,7 @@ public class StageTests
 	// the lobby's stage click: the map loaded as the lobby loads it, then the Inventory
 	static Player Inventory(string map)
 	{
-		Player p = Play.Start();
-		p.Run("click StartBtnStart");
-		if (Panel() == PanelType.DailyBonus)
-			p.Run("click DailyBonusBtnBack");
+		Player p = Play.Lobby();
 		string[] name = map.Split('-');
 		MapDataManager.GetInstance().LoadStageMap(map, name[0], name[1]);
 		PanelManager.GetInstance().ShowHidePanel(PanelType.Inventory, true);
@@ -154,10 +151,7 @@ public class StageTests
 	[Fact]
 	public void ClearingTheStageShowsSuccessAndOpensTheNextStage()
 	{
-		Player p = Play.Start();
-		p.Run("click StartBtnStart");
-		if (Panel() == PanelType.DailyBonus)
-			p.Run("click DailyBonusBtnBack");
+		Player p = Play.Lobby();
 		p.Run("click 1");
 		p.Run("click InvenBtnStart");
 		p.Run("wait 4");

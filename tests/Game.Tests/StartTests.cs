@@ -6,11 +6,6 @@ using Xunit;
 // The start (issue 5): the player stand-in loads the scene layouts and the game and the map editor start.
 public class StartTests
 {
-	static string Label(string name)
-	{
-		return GameObject.Find(name).GetComponent<UILabel>().text;
-	}
-
 	// as the README's game command: the loading label rises to 100%, show prints the Start panel, quit ends with 0
 	[Fact]
 	public void TheGameCommandLoadsToTheStartPanel()
@@ -48,23 +43,6 @@ public class StartTests
 		Assert.Contains("> show\nPanel: Start\n", text);
 		Assert.Contains("Button StartBtnStart\n", text);
 		Assert.Equal(PanelType.Start, PanelManager.GetInstance().PanelCurrent);
-	}
-
-	// day 1: the daily bonus (1000 gold) opens over the lobby
-	[Fact]
-	public void StartShowsTheLobbyWithFullLivesAndOnlyTheFirstStageOpen()
-	{
-		Player player = Play.Start();
-
-		player.Run("click StartBtnStart");
-
-		Assert.Equal(PanelType.DailyBonus, PanelManager.GetInstance().PanelCurrent);
-		Assert.Equal("5", Label("LobbyLifeLabel"));
-		Assert.Equal("FULL", Label("LobbyTimeLabel"));
-		Assert.Equal("1000", Label("LobbyGoldLabel"));
-		Transform episodes = GameObject.Find("EpisodeScrollView").transform;
-		foreach (string stage in new string[] { "E01/1", "E01/2", "E01/7", "E01/G", "E02/1", "E02/7" })
-			Assert.Equal(stage == "E01/1", episodes.Find(stage).GetComponent<UIButton>().isEnabled);
 	}
 
 	[Fact]

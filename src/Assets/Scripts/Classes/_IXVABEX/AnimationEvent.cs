@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 
 public enum AnimationEventType
 {
@@ -16,8 +15,6 @@ public enum AnimationEventType
 public class AnimationEvent : MonoBehaviour
 {
 	public AnimationEventType m_Type = AnimationEventType.None;
-	public string m_Message;		// SendMessage : m_Target (없으면 부모) 에게 보낸다.
-	public GameObject m_Target;
 
 	private bool m_bPlaying = false;
 
@@ -85,25 +82,6 @@ public class AnimationEvent : MonoBehaviour
 		case AnimationEventType.DeActive:
 			gameObject.SetActive(false);
 			break;
-		case AnimationEventType.SendMessage:
-			GameObject target = m_Target ? m_Target : (transform.parent ? transform.parent.gameObject : gameObject);
-			target.SendMessage(m_Message);
-			break;
-		case AnimationEventType.DeActiveOnTweenReverse:
-			StartCoroutine(DeActiveOnTweenReverse());
-			break;
 		}
-	}
-
-	// 트윈을 거꾸로 돌린 뒤 끈다.
-	IEnumerator DeActiveOnTweenReverse()
-	{
-		UITweener tween = GetComponent<UITweener>();
-		if (tween)
-		{
-			tween.PlayReverse();
-			yield return new WaitForSeconds(tween.duration);
-		}
-		gameObject.SetActive(false);
 	}
 }
