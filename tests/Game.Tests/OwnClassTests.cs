@@ -159,4 +159,33 @@ public class OwnClassTests
 
 		Assert.All(popups, popup => Assert.True(popup == null));
 	}
+
+	// BoardTile.UnInfectable: E01-7's last wilt (30) with blocks on five of its neighbours and floor on the sixth (39); a turn that clears no wilt spreads it onto the floor only
+	[Fact]
+	public void WiltSpreadsOntoFloorButNotOntoTilesItCannotInfect()
+	{
+		Player player = Editor("E01-7", "click TabMapTile", "click TileBlock", "tap 20", "tap 21", "tap 29", "tap 31", "tap 38", "click TestBtnPlay");
+
+		player.Run("drag 78 3");
+		player.Run("wait 3");
+
+		Assert.All(new[] { 20, 21, 29, 31, 38 }, i => Assert.Equal(TileType.Block, Tile(i).m_tileType));
+		Assert.Equal(TileType.Wilt, Tile(39).m_tileType);
+	}
+
+	// BoardTile.TransitionBounding / TransitionRotateAmount: after a turn a clockwise roter at 40 stands turned by -60 degrees (300) and the tile moved onto 41 (from 32) rests at 41's place
+	[Fact]
+	public void ARoterTurnsAndTheTilesItMovesRestInTheirNewPlaces()
+	{
+		Player player = Editor("E01-1", "click TabMapTile", "click TileRoterClockwise", "tap 40", "click TestBtnPlay");
+		BoardTile top = Tile(41);
+
+		player.Run("drag 19 5");
+		player.Run("wait 2");
+
+		Assert.NotEqual(top, Tile(41));
+		Assert.Equal(0f, Tile(41).transform.localPosition.x, 2);
+		Assert.Equal(58.96f, Tile(41).transform.localPosition.y, 2);
+		Assert.Equal(300f, Tile(40).transform.rotation.eulerAngles.z, 2);
+	}
 }
