@@ -71,13 +71,15 @@ public class EditorTests : IClassFixture<EditorDataFolder>
 	}
 
 	[Theory]
-	[InlineData("", "5", "MapFileName is null")]
-	[InlineData("bad", "five", "MapInputColors Error")]
-	public void RemakeReportsABadInputAndMakesNothing(string name, string colors, string message)
+	[InlineData("MapFileName", "", "MapFileName is null")]
+	[InlineData("MapInputColors", "five", "MapInputColors Error")]
+	[InlineData("ColorClearInputColor2", "", "MapMissionColors Error")]
+	public void RemakeReportsABadInputAndMakesNothing(string input, string value, string message)
 	{
 		Player player = Play.Start("MapEditor");
-		player.Run("type MapFileName " + name);
-		player.Run("type MapInputColors " + colors);
+		player.Run("type MapFileName bad");
+		player.Run("click ColorClear");
+		player.Run("type " + input + " " + value);
 		player.Run("click MapBtnRemake");
 		Assert.Equal(message, Message());
 		Assert.Empty(Map.m_MapTiles);

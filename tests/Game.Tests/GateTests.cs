@@ -23,7 +23,7 @@ public class GateTests
 	}
 
 	// a saved game standing on _map, the maps before it cleared, by the game's own calls; today's bonus stamped. Returns its data folder
-	static string Saved(string _map, int _gold = 0, bool _bStamp = true)
+	internal static string Saved(string _map, int _gold = 0, bool _bStamp = true)
 	{
 		Play.Start();
 		MapDataManager maps = MapDataManager.GetInstance();

@@ -211,16 +211,22 @@ public class ItemTests
 	}
 
 	[Theory]
-	[InlineData(null, true)]	// KR
-	[InlineData("JP", false)]
-	[InlineData("US", true)]	// excepted from the quit ad only
-	public void LivesPanelShowsTheAdViewUnlessTheCountryIsExcepted(string country, bool ad)
+	[InlineData(null, true, null)]	// KR
+	[InlineData("JP", false, null)]
+	[InlineData("US", true, null)]	// excepted from the quit ad only
+	[InlineData("JP", false, "Type,Name,Countries\r\n2,Sting_purchase,JP\r\n")]	// saved with Windows line ends
+	public void LivesPanelShowsTheAdViewUnlessTheCountryIsExcepted(string country, bool ad, string csv)
 	{
 		string before = Environment.GetEnvironmentVariable("GAME_SIM_COUNTRY");
 		Environment.SetEnvironmentVariable("GAME_SIM_COUNTRY", country);
 		try
 		{
 			Player p = Play.Lobby();
+			if (csv != null)
+			{
+				ConstantObj.Instance.AdException = new TextAsset(csv);
+				MapDataManager.GetInstance().LoadAdException();
+			}
 			p.Run("click LobbyBtnStingPlus");
 			Assert.Equal(ad, Active("AskstingADBtn"));
 			Assert.Equal(!ad, Active("AskLivesPurchaseBG"));

@@ -230,6 +230,7 @@ public class OnlineTests : IDisposable
 		Serve();
 		Player p = Play.Lobby();
 		Dictionary<string, string[]> scores = FacebookManager.GetInstance().m_Scores;
+		scores["200"] = new string[] { "Friend200", "8" };	// a stage this map does not have
 		foreach (string id in new string[] { "201", "202", "203", "204" })
 			scores[id] = new string[] { "Friend" + id, "1" };
 		scores["205"] = new string[] { "Friend205", "2" };
@@ -261,6 +262,21 @@ public class OnlineTests : IDisposable
 		p.Run("click StartBtnFBLogIn");
 		p.Run("click StartBtnStart");
 		Assert.NotNull(GameObject.Find("E01/1/LobbyUserIcon(Clone)/frame0/Border/Picture").GetComponent<UITexture>().mainTexture);
+	}
+
+	// a signed-in stage that clears from the local map never reach (3 is E01-3, behind E02-1) neither hangs the lobby nor clears stages
+	[Fact]
+	public void SignInStageThatClearsNeverReachLeavesTheLobbyOnTheLocalStage()
+	{
+		Serve();
+		Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", "201");
+		string dir = GateTests.Saved("E02-1");
+		File.WriteAllText(Path.Combine(dir, "FacebookScores.txt"), "201/Ann/3\n");
+		Player p = new Player("Load", 1, dir);
+		p.Run("click StartBtnFBLogIn");
+		Assert.True(System.Threading.Tasks.Task.Run(() => Play.Lobby(p)).Wait(60000));
+		Assert.Equal(PanelType.Lobby, PanelManager.GetInstance().PanelCurrent);
+		Assert.Equal("E02-1", PlayerData.GetInstance().m_strLatestMap);
 	}
 
 	[Fact]

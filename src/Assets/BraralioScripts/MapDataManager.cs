@@ -268,7 +268,7 @@ public class MapDataManager : MonoBehaviour
 
     void ProcessFacebookPostCSV (string _textData)
     {
-        string[] lines = _textData.Split (new string[] { "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] lines = _textData.Split (new string[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
         for (int i = 1; i < lines.Length; ++i) {
             string line = lines [i];
             string[] mapParse = line.Split (new string[] { "#" }, System.StringSplitOptions.None);
@@ -346,7 +346,7 @@ public class MapDataManager : MonoBehaviour
 
     void ProcessAdException (string _textData)
     {
-        string[] lines = _textData.Split (new string[] { "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] lines = _textData.Split (new string[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
         for (int i = 1; i < lines.Length; ++i) {
             string line = lines [i];
             string[] mapParse = line.Split (new string[] { "," }, System.StringSplitOptions.None);
@@ -392,7 +392,7 @@ public class MapDataManager : MonoBehaviour
 
     void ProcessEpisodeDataFromString (string _textData)
     {
-        string[] lines = _textData.Split (new string[] { "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] lines = _textData.Split (new string[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
         for (int i = 1; i < lines.Length; ++i) {
             string line = lines [i];
             string[] mapParse = line.Split (new string[] { "," }, System.StringSplitOptions.None);

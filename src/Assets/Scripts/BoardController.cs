@@ -1215,6 +1215,8 @@ public class BoardController : MonoBehaviour {
 								}
 							}
 						}
+						if( remainedCells.Count == 0 )
+							break;
 						while( m_iTurnLeft > 0 && remainedCells.Count > 0)
 						{
 							int rand = Random.Range(0,remainedCells.Count);
@@ -3999,7 +4001,7 @@ public class BoardController : MonoBehaviour {
 	{
 		m_iShufflingCount++;
 		m_bShuffling = true;
-		while(IsIdle()){
+		while(m_bProcessRunning){
 			yield return new WaitForSeconds(0.1f);
 		}
 		SetPause(true, PauseCaller.Shuffle);

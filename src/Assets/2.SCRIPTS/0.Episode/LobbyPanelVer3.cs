@@ -725,9 +725,19 @@ public class LobbyPanelVer3 : PanelBase
 		{
 			return;
 		}
+		// 같은 이름의 스테이지가 지난 에피소드에 있으면 앞으로 가지 않는다
+		if( MapDataManager.GetInstance().GetMapIndex(trMap.parent.name + "-" + trMap.name) < MapDataManager.GetInstance().GetMapIndex() )
+		{
+			return;
+		}
 		while(m_trCurrentMap != trMap)
 		 {
+			Transform trCleared = m_trCurrentMap;
 			SetMapClear();
+			if( m_trCurrentMap == trCleared )
+			{
+				break;
+			}
 		}
 	}
 
@@ -777,6 +787,10 @@ public class LobbyPanelVer3 : PanelBase
 				FacebookUserRank rank = new FacebookUserRank(strSplit);
 				
 				Transform trMap = StageToTransform(rank.Stage);
+				if( trMap == null )
+				{
+					continue;
+				}
 				
 				DeviceManager.GetInstance().Log( "rank.Name = " + rank.Name + " / rank.Stage = " + rank.Stage + " / trMap.name = " + trMap.name );
 				

@@ -519,6 +519,11 @@ public class BoardCommon : MonoBehaviour
 				}
 			}
 		}
+		if( moveCells.Count == 0 )
+		{
+			GamePanel.GetInstance().ShowShuffleLabel(false, true);
+			yield break;
+		}
 		BoardCell lastCell = moveCells[moveCells.Count - 1];
 		while( lastCell.IsMoving() )
 		{

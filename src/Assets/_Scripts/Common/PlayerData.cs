@@ -215,7 +215,7 @@ public class PlayerData : MonoBehaviour
 			{
 				if (utc_now.Year == DailyStampYear+1)
 				{
-					DailyStampEndDay -= (System.DateTime.IsLeapYear(DailyStampYear) ? 366 : 365) - 1;
+					DailyStampEndDay -= (System.DateTime.IsLeapYear(DailyStampYear) ? 366 : 365);
 					CheckStampOfYear(utc_now);
 				}
 				else if (utc_now.Year > DailyStampYear)
@@ -370,7 +370,7 @@ public class PlayerData : MonoBehaviour
 			{
 				nTotalHeartSeconds += 1800 * (5 - this.Lifes - 1);
 			}
-			else if (nTotalHeartSeconds == 0)
+			else if (nTotalHeartSeconds <= 0)
 			{
 				// #_# 30분이 정확히 지난 시간 에러 해결
 				nTotalHeartSeconds = 1800 * (5 - this.Lifes);
@@ -437,7 +437,7 @@ public class PlayerData : MonoBehaviour
 				NextLifeUpTime = newlifeTime.ToBinary();
 				
 				DateTime lifeUpTime = DateTime.FromBinary(NextLifeUpTime);
-				_strRemain = GetRemainedTimeString(lifeUpTime, newlifeTime);
+				_strRemain = GetRemainedTimeString(lifeUpTime, DateTime.Now);
 
 				return true;
 			}

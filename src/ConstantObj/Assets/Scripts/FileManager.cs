@@ -66,6 +66,7 @@ public class FileManager : MonoBehaviour {
 		        RenderTexture.active = null;
         Destroy(rt);
         byte[] bytes = screenShot.EncodeToPNG();
+        Destroy(screenShot);
 		        File.WriteAllBytes(strFileName, bytes);
 		NeedCapture = false;
         }

@@ -33,6 +33,8 @@ public class SoundManager : MonoBehaviour
 		{
 			if( _play && _soundC.m_Bgm )
 				m_curBgm = _sound;
+			else if( _soundC.m_Bgm && m_curBgm == _sound )
+				m_curBgm = SoundType.Sounds_None;
 			_soundC.PlaySoundContainer( _play );
 		}
 	}

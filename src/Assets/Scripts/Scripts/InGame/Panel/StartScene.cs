@@ -59,7 +59,9 @@ public class StartScene : PanelBase {
     public void UpdateLogin()
     {
         DeviceManager.GetInstance().Log("UpdateLogin() SessionOpened = "+FacebookManager.GetInstance().SessionOpened, false);
-        m_StartFBloginBtn.gameObject.SetActive(FacebookManager.GetInstance().SessionOpened == false);
+        if(m_StartFBloginBtn != null) {
+            m_StartFBloginBtn.gameObject.SetActive(FacebookManager.GetInstance().SessionOpened == false);
+        }
 
     }
 

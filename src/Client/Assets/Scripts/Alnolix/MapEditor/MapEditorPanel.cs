@@ -157,6 +157,9 @@ public class MapEditorPanel : MonoBehaviour
 		if (BoardCommon.GetInstance().m_PlayingState == BoardCommon.GameResultType.Playing)
 			return;
 		
+		if (CheckMapVariables() == false)
+			return;
+		
 		// 1. Portal들끼리 Target을 연결시켜 준다
 		bool bDbl = BoardController.GetInstance().PrepareStartPortal();
 		if (bDbl == false)
@@ -190,8 +193,6 @@ public class MapEditorPanel : MonoBehaviour
 		BoardCommon.GetInstance().m_PlayingState = BoardCommon.GameResultType.Playing;
 		m_0MapRemake.isEnabled = m_BtnPlay.isEnabled = false;
 		m_BtnStop.isEnabled = true;
-
-		CheckMapVariables();
 
 		BoardController.GetInstance().StartStage4PlayTest();
 	}
@@ -480,10 +481,22 @@ public class MapEditorPanel : MonoBehaviour
 		{
 		case MapPreferences.MissionType.Color:
 			for (int i=0; i<m_0MapMissionColors.Count; ++i)
-				BoardCommon.GetInstance().m_MissionItems.Add(int.Parse(m_0MapMissionColors[i].value));
+			{
+				if (int.TryParse(m_0MapMissionColors[i].value, out iTryParseInt) == false)
+				{
+					SetMessage("MapMissionColors Error");
+					bValid = false;
+				}
+				BoardCommon.GetInstance().m_MissionItems.Add(iTryParseInt);
+			}
 			break;
 		case MapPreferences.MissionType.RoyalJelly:
-			BoardCommon.GetInstance().m_MissionItems.Add(int.Parse(m_0MapMissionRoyalJelly.value));
+			if (int.TryParse(m_0MapMissionRoyalJelly.value, out iTryParseInt) == false)
+			{
+				SetMessage("MapMissionRoyalJelly Error");
+				bValid = false;
+			}
+			BoardCommon.GetInstance().m_MissionItems.Add(iTryParseInt);
 			break;
 		}
 		

@@ -149,6 +149,8 @@ public class MapListPanel : PanelBase
 		if (m_idxMapList >= 0 && m_trMapListScrollView.childCount > m_idxMapList)
 		{
 			int iMid = (m_idxMapList > m_itemsPerPageHalf) ? m_idxMapList : m_itemsPerPageHalf;
+			if (iMid >= m_trMapListScrollView.childCount)
+				iMid = m_trMapListScrollView.childCount - 1;
 
 			Transform	trChild = m_trMapListScrollView.GetChild(iMid);
 			Vector3		offset = trChild.InverseTransformPoint(m_trMapListScrollView.position);
