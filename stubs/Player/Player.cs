@@ -62,7 +62,7 @@ public class Player
 		case "click":
 			return Click(rest.Trim());
 		case "drag":
-			if (words.Length == 3 && int.TryParse(words[1], out index) && int.TryParse(words[2], out dir) && dir >= 0 && dir < 6)
+			if (words.Length == 3 && int.TryParse(words[1], out index) && int.TryParse(words[2], out dir) && dir >= 0 && dir < (int)BoardNeighborNames.BNN_MAX)
 				return Drag(index, dir);
 			break;
 		case "tap":

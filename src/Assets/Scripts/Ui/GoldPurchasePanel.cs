@@ -22,7 +22,7 @@ public class GoldPurchasePanel : PanelBase {
 
 		Transform purchaseItems = GameObject.Find("GoldPurchaseButtons").transform;
 		
-		for (int i=0; i<(int)purchaseItems.childCount; i++) {
+		for (int i=0; i<purchaseItems.childCount; i++) {
 			Transform item = purchaseItems.GetChild(i);
 			if (item == null) continue;
 
@@ -55,9 +55,7 @@ public class GoldPurchasePanel : PanelBase {
 	{
 		if (!ValidPanel()) return;
 
-		string buttonName = UIButton.current.transform.parent.name;
-
-		int billItemIndex = Name2BillItemsIndex(buttonName);
+		int billItemIndex = Name2BillItemsIndex(UIButton.current.transform.parent.name);
 		if (billItemIndex >= 0) {
 			DeviceManager.GetInstance().BuyItem(billItemIndex);
 		}

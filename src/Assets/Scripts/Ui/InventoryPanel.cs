@@ -76,17 +76,13 @@ public class InventoryPanel : PanelBase {
 
 		if (BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Time)
 		{
-			GameObject move = m_InvenPurchaseButtons[System.Array.IndexOf(ConstantObj.InventoryItem, 7)].transform.FindChild("ItemSpriteMove").gameObject;
-			move.SetActive(false);
-			GameObject time = m_InvenPurchaseButtons[System.Array.IndexOf(ConstantObj.InventoryItem, 7)].transform.FindChild("ItemSpriteTime").gameObject;
-			time.SetActive(true);
+			m_InvenPurchaseButtons[System.Array.IndexOf(ConstantObj.InventoryItem, (int)ConstantObj.ItemIndexes.Move)].transform.FindChild("ItemSpriteMove").gameObject.SetActive(false);
+			m_InvenPurchaseButtons[System.Array.IndexOf(ConstantObj.InventoryItem, (int)ConstantObj.ItemIndexes.Move)].transform.FindChild("ItemSpriteTime").gameObject.SetActive(true);
 		}
 		else
 		{
-			GameObject move = m_InvenPurchaseButtons[System.Array.IndexOf(ConstantObj.InventoryItem, 7)].transform.FindChild("ItemSpriteMove").gameObject;
-			move.SetActive(true);
-			GameObject time = m_InvenPurchaseButtons[System.Array.IndexOf(ConstantObj.InventoryItem, 7)].transform.FindChild("ItemSpriteTime").gameObject;
-			time.SetActive(false);
+			m_InvenPurchaseButtons[System.Array.IndexOf(ConstantObj.InventoryItem, (int)ConstantObj.ItemIndexes.Move)].transform.FindChild("ItemSpriteMove").gameObject.SetActive(true);
+			m_InvenPurchaseButtons[System.Array.IndexOf(ConstantObj.InventoryItem, (int)ConstantObj.ItemIndexes.Move)].transform.FindChild("ItemSpriteTime").gameObject.SetActive(false);
 		}
 
 		OnClickedHowtoplayClose();
@@ -130,7 +126,7 @@ public class InventoryPanel : PanelBase {
 	}
 
 	void PurchaseItem(int _item) {
-		PanelManager.GetInstance().OnShowItemPurchasePanel(true, (int)_item);
+		PanelManager.GetInstance().OnShowItemPurchasePanel(true, _item);
 	}
 
 	void OnClickedHowtoplayOpen()

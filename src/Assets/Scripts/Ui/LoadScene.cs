@@ -19,9 +19,7 @@ public class LoadScene : MonoBehaviour {
 	{
 		if (m_async != null) {
 			if (!m_async.isDone) {
-				float val = m_async.progress * 100; 
-				int reVal = Mathf.RoundToInt(val);
-				m_StartLoadLabel.text = reVal.ToString() + "%";
+				m_StartLoadLabel.text = Mathf.RoundToInt(m_async.progress * 100).ToString() + "%";
 				m_StartLoadProgress.value = m_async.progress;
 			} else {
 				m_StartLoadLabel.text = "100%";

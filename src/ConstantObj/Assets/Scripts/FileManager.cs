@@ -43,8 +43,7 @@ public class FileManager : MonoBehaviour {
 		
 		string strPath = _strPath;
 		if(!Directory.Exists(strPath)) {
-			string uppath = strPath;
-			uppath = uppath.Substring(0,uppath.LastIndexOf('/'));
+			string uppath = strPath.Substring(0,strPath.LastIndexOf('/'));
 			if(!Directory.Exists(uppath)) {
 				Directory.CreateDirectory(uppath);
 			}

@@ -176,11 +176,9 @@ public class HttpSocket : MonoBehaviour {
 				if(m_bRankNeedUpdate7)	m_bRankNeedUpdate7 = false;
 				m_ranks7.Clear();
 				
-				string strMyRank = ParseText(www, ref KeyEnd, "rank=");
-				m_iRank7	= int.Parse(strMyRank);
+				m_iRank7	= int.Parse(ParseText(www, ref KeyEnd, "rank="));
 				
-				string tuser	= ParseText(www, ref KeyEnd, "tuser=");
-				m_iTotUser		= int.Parse(tuser);
+				m_iTotUser		= int.Parse(ParseText(www, ref KeyEnd, "tuser="));
 				
 				int iEnd		= www.text.IndexOf("</RANKS>");
 				KeyEnd			= www.text.IndexOf("<RANKS>")+5;
@@ -202,8 +200,7 @@ public class HttpSocket : MonoBehaviour {
 					int iScore = 0;
 					int.TryParse(score, out iScore);
 					
-					RankData rankdata = new RankData(9, iRank, dcountry.Length==2?dcountry:country, name, iScore, level, snskey);
-					m_ranks7.Add(rankdata);
+					m_ranks7.Add(new RankData(9, iRank, dcountry.Length==2?dcountry:country, name, iScore, level, snskey));
 				}
 				break;
 			case PacketType.GET_ITEMS:
@@ -241,17 +238,17 @@ public class HttpSocket : MonoBehaviour {
 		if(m_strVersion == cversion)				return false;
 
 		char[] punctuation = new char[]{ '.' };
-		string[] red = m_strVersion.Split(punctuation);
+		string[] srv = m_strVersion.Split(punctuation);
 		string[] cur = cversion.Split(punctuation);
-		int red_len = red.Length;
+		int srv_len = srv.Length;
 		int cur_len = cur.Length;
 		
-		if(red_len != cur_len)			return true;	
-		for(int i=0; i<red_len; i++) {
-			int iium_num=0, iin_num=0;
-			if(!int.TryParse(red[i], out iium_num) || !int.TryParse(cur[i], out iin_num))	return true;
-			if(iium_num > iin_num)	return true;
-			else if(iium_num<iin_num)	return false;
+		if(srv_len != cur_len)			return true;	
+		for(int i=0; i<srv_len; i++) {
+			int srv_num=0, cur_num=0;
+			if(!int.TryParse(srv[i], out srv_num) || !int.TryParse(cur[i], out cur_num))	return true;
+			if(srv_num > cur_num)	return true;
+			else if(srv_num<cur_num)	return false;
 		}
 		return false;
 	}

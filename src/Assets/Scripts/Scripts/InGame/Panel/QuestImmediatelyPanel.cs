@@ -62,9 +62,7 @@ public class QuestImmediatelyPanel : PanelBase {
             }
         }
 
-        bool bAdExcption = MapDataManager.GetInstance().AdExcepted(DeviceManager.GetInstance().m_strSimCountry, MapDataManager.AdExceptionType.quest1open);
-
-        if(bAdExcption == true) {
+        if(MapDataManager.GetInstance().AdExcepted(DeviceManager.GetInstance().m_strSimCountry, MapDataManager.AdExceptionType.quest1open)) {
             m_BGNormal.SetActive(true);
             m_BGAd.SetActive(false);
         }

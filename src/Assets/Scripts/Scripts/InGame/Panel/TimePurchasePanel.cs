@@ -38,7 +38,7 @@ public class TimePurchasePanel : PanelBase {
             return;
         }
 
-        if(PlayerData.GetInstance().PlayerGold < ConstantObj.GoldItemPrices[8, 0])
+        if(PlayerData.GetInstance().PlayerGold < ConstantObj.GoldItemPrices[(int)ConstantObj.ItemIndexes.Time, 0])
         {
             // 구매할 돈이 없다
             PanelManager.GetInstance().OnShowGoldPurchasePanel(true, true);
@@ -74,7 +74,7 @@ public class TimePurchasePanel : PanelBase {
     public void Refresh()
     {
         m_labelCoin.text = PlayerData.GetInstance().PlayerGold.ToString();
-        m_labelPrice.text = ConstantObj.GoldItemPrices[8, 0].ToString();
+        m_labelPrice.text = ConstantObj.GoldItemPrices[(int)ConstantObj.ItemIndexes.Time, 0].ToString();
 
         if(GameController.GetInstance().GetItemCount((int)ConstantObj.ItemIndexes.Time) > 0) {
             m_btnPurchase.gameObject.SetActive(false);

@@ -96,9 +96,7 @@ public class TurnPurchasePanel : PanelBase {
             m_btnUse.gameObject.SetActive(false);
         }
 
-        bool bAdExcption = MapDataManager.GetInstance().AdExcepted(DeviceManager.GetInstance().m_strSimCountry, MapDataManager.AdExceptionType.Ep_Fail);
-
-        if(bAdExcption == true) {
+        if(MapDataManager.GetInstance().AdExcepted(DeviceManager.GetInstance().m_strSimCountry, MapDataManager.AdExceptionType.Ep_Fail)) {
             m_BGNormal.SetActive(true);
             m_BGAd.SetActive(false);
         }
