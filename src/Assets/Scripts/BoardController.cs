@@ -192,12 +192,12 @@ public class BoardController : MonoBehaviour {
 		{
 			m_fTimePause = Time.realtimeSinceStartup;
 		}else{
-			float timeondb = Time.realtimeSinceStartup - m_fTimePause;
-			m_fTimeStartMain += timeondb;
-			m_fTimeStartCount += timeondb;
-			m_fTimeLastHint += timeondb;
-			m_fTimeLastTurn += timeondb;
-			m_fTimeLastChecked += timeondb;
+			float fPausedTime = Time.realtimeSinceStartup - m_fTimePause;
+			m_fTimeStartMain += fPausedTime;
+			m_fTimeStartCount += fPausedTime;
+			m_fTimeLastHint += fPausedTime;
+			m_fTimeLastTurn += fPausedTime;
+			m_fTimeLastChecked += fPausedTime;
 		}
 		
 		if (_bPause) {
@@ -221,8 +221,7 @@ public class BoardController : MonoBehaviour {
 		   )
 		{
 			m_fTimeLastChecked = Time.realtimeSinceStartup;
-			float tempTime = m_fTimeLastChecked - m_fTimeStartMain;
-			m_fTimeRemain = BoardCommon.GetInstance().m_LimitValue - tempTime;
+			m_fTimeRemain = BoardCommon.GetInstance().m_LimitValue - (m_fTimeLastChecked - m_fTimeStartMain);
 			if(m_fTimeRemain < 0)
 			{
 				if(BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Time )
@@ -531,7 +530,7 @@ public class BoardController : MonoBehaviour {
 		StopAllCoroutines();
 		m_bProcessRunning = false;
 		
-		PlayerData.GetInstance().GetBoardAttributes();
+		PlayerData.GetInstance().GetPlayerData();
 		PanelManager.GetInstance().OnNewStage();
 		GamePanel.GetInstance().RepaintItems();
 		
@@ -595,7 +594,7 @@ public class BoardController : MonoBehaviour {
 			break;
 		}
 		
-		for(int at=0; at<81; at++)
+		for(int at=0; at<BoardCommon.m_BoardSize; at++)
 		{
 			switch((TileType)MapDataManager.GetInstance().m_MapTiles[at])
 			{
@@ -707,8 +706,7 @@ public class BoardController : MonoBehaviour {
 				break;
 			}
 			
-			CellType celltype = (CellType)MapDataManager.GetInstance().m_MapCells[at];
-			if( celltype == CellType.RoyalJelly && BoardCommon.GetInstance().m_MissionType == MapPreferences.MissionType.RoyalJelly)
+			if( (CellType)MapDataManager.GetInstance().m_MapCells[at] == CellType.RoyalJelly && BoardCommon.GetInstance().m_MissionType == MapPreferences.MissionType.RoyalJelly)
 			{
 				if(m_MissionItemCounts.Count == 0)
 				{
@@ -842,7 +840,7 @@ public class BoardController : MonoBehaviour {
 
     public bool PrepareStartPortal()
     {
-        int[] newStarts = new int[9];
+        int[] newStarts = new int[BoardCommon.m_cols];
         for (int i = 0; i < newStarts.Length; i++)
         {
             newStarts[i] = -1;
@@ -877,7 +875,7 @@ public class BoardController : MonoBehaviour {
         {
             sout[i] = sin[i] = -1;
         }
-        for (int nCell = 0; nCell < 81; nCell++)
+        for (int nCell = 0; nCell < BoardCommon.m_BoardSize; nCell++)
         {
             PortalType type = (PortalType)MapDataManager.GetInstance().m_MapPortals[nCell];
             if (type >= PortalType.Out1)
@@ -916,7 +914,7 @@ public class BoardController : MonoBehaviour {
 
         List<BoardTile> pairTiles = new List<BoardTile>();
         List<int> pairBased = new List<int>();
-        for (int nCell = 0; nCell < 81; nCell++)
+        for (int nCell = 0; nCell < BoardCommon.m_BoardSize; nCell++)
         {
             BoardTile tile = BoardCommon.GetInstance().GetTile(nCell);
             if (tile.m_tileType >= TileType.MovingBlock1_0 && tile.m_tileType <= TileType.MovingBlock2T_10)
@@ -982,7 +980,7 @@ public class BoardController : MonoBehaviour {
 				BoardTile tile = BoardCommon.GetInstance().GetTile(nCell);
 				if( tile.m_tileType != TileType.Empty )
 				{
-					for( int dir = 0 ; dir < 6 ; dir++)
+					for( int dir = 0 ; dir < (int)BoardNeighborNames.BNN_MAX ; dir++)
 					{
 						int idx = BoardCommon.GetInstance().GetNeighbourIndex(tile,(BoardNeighborNames)dir);
 						if( idx == -1 )
@@ -1179,8 +1177,8 @@ public class BoardController : MonoBehaviour {
 					yield return new WaitForSeconds(0.1f);
 				}while(!GamePanel.GetInstance().IsEndEndingBonusAni());
 				
-				int m_iClearedTimeTurn = BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Time ? (int)(BoardCommon.GetInstance().m_LimitValue - m_fTimeRemain) : BoardCommon.GetInstance().m_LimitValue - m_iTurnLeft;
-				int m_iClearedScore = m_score;
+				int iClearedTimeTurn = BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Time ? (int)(BoardCommon.GetInstance().m_LimitValue - m_fTimeRemain) : BoardCommon.GetInstance().m_LimitValue - m_iTurnLeft;
+				int iClearedScore = m_score;
 				yield return StartCoroutine(Coroutine_RemainedBombMatch());
 				
 				if(BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Time )
@@ -1203,7 +1201,7 @@ public class BoardController : MonoBehaviour {
 					while( m_iTurnLeft > 0 )
 					{
 						List<BoardCell> remainedCells = new List<BoardCell>();
-						for(int nCell = 0 ; nCell < 81 ; nCell++)
+						for(int nCell = 0 ; nCell < BoardCommon.m_BoardSize ; nCell++)
 						{
 							BoardTile tile = BoardCommon.GetInstance().GetTile(nCell);
 							if(tile.m_tileType == TileType.Normal)
@@ -1220,9 +1218,7 @@ public class BoardController : MonoBehaviour {
 						while( m_iTurnLeft > 0 && remainedCells.Count > 0)
 						{
 							int rand = Random.Range(0,remainedCells.Count);
-							GameObject objFly = NGUITools.AddChild(GamePanel.GetInstance().GetPanelTiles1(),ConstantObj.Instance.m_EffectRemainedTurnFly);
-							TweenPosition tween = objFly.GetComponent<TweenPosition>();
-							tween.to = remainedCells[rand].GetPosition();
+							NGUITools.AddChild(GamePanel.GetInstance().GetPanelTiles1(),ConstantObj.Instance.m_EffectRemainedTurnFly).GetComponent<TweenPosition>().to = remainedCells[rand].GetPosition();
 							yield return new WaitForSeconds(0.1f);
 							remainedCells[rand].ChangeToLineBomb((BoardNeighborNames)Random.Range(0, 3));
 							remainedCells.RemoveAt(rand);
@@ -1237,7 +1233,7 @@ public class BoardController : MonoBehaviour {
 
 				if(ConstantObj.Instance.m_bEditMode)
 				{
-					MapEditorPanel.GetInstance().SetMessage("TimeTurn["+m_iClearedTimeTurn+"]\r\nClear["+m_iClearedScore+"]/Final["+m_score+"]");
+					MapEditorPanel.GetInstance().SetMessage("TimeTurn["+iClearedTimeTurn+"]\r\nClear["+iClearedScore+"]/Final["+m_score+"]");
 				}
 
 				GamePanel.GetInstance().ShowEndingBonusAni(false);
@@ -1377,7 +1373,7 @@ public class BoardController : MonoBehaviour {
 						CellForceKill(m_SwitchArr[0]);
 						CellForceKill(m_SwitchArr[1]);
 						
-						for(int idx = 0 ; idx < 81 ; idx++)
+						for(int idx = 0 ; idx < BoardCommon.m_BoardSize ; idx++)
 						{
 							BoardCell cell = BoardCommon.GetInstance().GetCell(idx);
 							if(cell && cell.m_cellType == color)
@@ -1530,7 +1526,7 @@ public class BoardController : MonoBehaviour {
 		}while(m_bNormalMatchFound);
 		
 		bMatchFound = false;
-		for(int nCell=0; nCell<81; nCell++)
+		for(int nCell=0; nCell<BoardCommon.m_BoardSize; nCell++)
 		{
 			BoardCell cellMainLoop = BoardCommon.GetInstance().GetCell(nCell);
 			if( !IsCellLive(cellMainLoop) || cellMainLoop.m_bombType == CellBombType.NONE )
@@ -1596,7 +1592,7 @@ public class BoardController : MonoBehaviour {
 		
 		if(!m_bNormalMatchFound)
 		{
-			for(int nCell=0; nCell<81; nCell++)
+			for(int nCell=0; nCell<BoardCommon.m_BoardSize; nCell++)
 			{
 				BoardCell cellMainLoop = BoardCommon.GetInstance().GetCell(nCell);
 				if(!IsCellLive(cellMainLoop) )
@@ -1677,7 +1673,7 @@ public class BoardController : MonoBehaviour {
 	
 	IEnumerator Coroutine_CellColorMatch(CellType _cellType)
 	{
-		for(int nCell=0; nCell<81; nCell++)
+		for(int nCell=0; nCell<BoardCommon.m_BoardSize; nCell++)
 		{
 			BoardCell cellMainLoop = BoardCommon.GetInstance().GetCell(nCell);
 			if(!IsCellLive(cellMainLoop))
@@ -1708,7 +1704,7 @@ public class BoardController : MonoBehaviour {
 
 	void AddAll_ToMatch()
 	{
-		for(int idx = 0 ; idx < 81 ; idx++)
+		for(int idx = 0 ; idx < BoardCommon.m_BoardSize ; idx++)
 		{
 			if(!m_MatchesGroups.Contains(idx))
 			{
@@ -1767,8 +1763,7 @@ public class BoardController : MonoBehaviour {
 	{
 		for( int i = 0; i < m_NextCells.Count; i++ )
 		{
-			BoardCell cell = m_NextCells[i];
-			BoardCommon.GetInstance().SetCell(cell);
+			BoardCommon.GetInstance().SetCell(m_NextCells[i]);
 		}
 		m_NextCells.Clear();
 		
@@ -1841,8 +1836,7 @@ public class BoardController : MonoBehaviour {
 		}
 		else
 		{
-			int fromIndex = _dropCell.GetBoardIndex();
-			BoardCommon.GetInstance().SetCell(fromIndex, null);
+			BoardCommon.GetInstance().SetCell(_dropCell.GetBoardIndex(), null);
 			_dropCell.SetBoardIndex(_SrcTile);
 			BoardCommon.GetInstance().SetCell(_SrcTile.GetBoardIndex(), _dropCell);
 		}
@@ -1893,8 +1887,7 @@ public class BoardController : MonoBehaviour {
 		}
 		else
 		{
-			int fromIndex = _dropCell.GetBoardIndex();
-			BoardCommon.GetInstance().SetCell(fromIndex, null);
+			BoardCommon.GetInstance().SetCell(_dropCell.GetBoardIndex(), null);
 			_dropCell.SetBoardIndex(_SrcTile);
 			BoardCommon.GetInstance().SetCell(_SrcTile.GetBoardIndex(), _dropCell);
 		}
@@ -1971,8 +1964,7 @@ public class BoardController : MonoBehaviour {
 
 			if(cell)
 			{
-				int fromIndex = cell.GetBoardIndex();
-				BoardCommon.GetInstance().SetCell(fromIndex, null);
+				BoardCommon.GetInstance().SetCell(cell.GetBoardIndex(), null);
 				cell.SetBoardIndex(tileDrop);
 				BoardCommon.GetInstance().SetCell(tileDrop.GetBoardIndex(), cell);
 				int iDrop = 1;
@@ -2152,9 +2144,9 @@ public class BoardController : MonoBehaviour {
 			}
 		}
 		
-		for(int nowCol = _row-1; nowCol >= 0; nowCol --) 
+		for(int upRow = _row-1; upRow >= 0; upRow --) 
 		{
-			int idxUp = BoardCommon.GetInstance().GetIndex(_col, nowCol);
+			int idxUp = BoardCommon.GetInstance().GetIndex(_col, upRow);
 			BoardCell cellUp = BoardCommon.GetInstance().GetCell(idxUp);
 			if( cellUp != null )
 			{
@@ -2180,8 +2172,7 @@ public class BoardController : MonoBehaviour {
 		int idxTopLeft = BoardCommon.GetInstance().GetNeighbourIndex(_tileDest, BoardNeighborNames.BNN_TOP_LEFT);
 		int idxTopRight = BoardCommon.GetInstance().GetNeighbourIndex(_tileDest, BoardNeighborNames.BNN_TOP_RIGHT);
 		
-		int nNowBlockedRow = _blockedRow;
-		int idxNowBlockedRow = BoardCommon.GetInstance().GetIndex( _col, nNowBlockedRow );
+		int idxNowBlockedRow = BoardCommon.GetInstance().GetIndex( _col, _blockedRow );
 		BoardTile tileFromBottom = BoardCommon.GetInstance().GetTile( idxNowBlockedRow );
 		
 		int idxBottomLeft = BoardCommon.GetInstance().GetNeighbourIndex(tileFromBottom, BoardNeighborNames.BNN_BOTTOM_LEFT);
@@ -2331,8 +2322,7 @@ public class BoardController : MonoBehaviour {
 
 	bool CheckRoter()
 	{
-		bool bFind = (BoardCommon.GetInstance().m_RoterIndexes.Count > 0);
-		if(!bFind)
+		if(BoardCommon.GetInstance().m_RoterIndexes.Count == 0)
 		{
 			return false;
 		}
@@ -2344,7 +2334,7 @@ public class BoardController : MonoBehaviour {
 			BoardTile[] Tiles = new BoardTile[Direction_plusSize];
 			BoardCell[] Cells = new BoardCell[Direction_plusSize];
 			Vector3[] vPosArr = new Vector3[Direction_plusSize];
-			for(int dir = 0 ; dir < 6; dir++)
+			for(int dir = 0 ; dir < (int)BoardNeighborNames.BNN_MAX; dir++)
 			{
 				nDirs[dir] = BoardCommon.GetInstance().GetNeighbourIndex(nCell, (BoardNeighborNames)dir );
 				if(nDirs[dir] == -1)
@@ -2409,8 +2399,7 @@ public class BoardController : MonoBehaviour {
 	
 	bool CheckMovingBlock()
 	{
-		bool bFind = (BoardCommon.GetInstance().m_MovingBlocks.Count > 0);
-		if(!bFind)
+		if(BoardCommon.GetInstance().m_MovingBlocks.Count == 0)
 		{
 			return false;
 		}
@@ -2509,8 +2498,8 @@ public class BoardController : MonoBehaviour {
 						if(!tileChanged2.UnInfectable())
 						{
 							bChangeTile2 = true;
-							tile = BoardCommon.GetInstance().ChangeTile(tile, (TileType)((int)TileType.MovingBlock1_0 + 12 + (int)dir));
-							tile2 = BoardCommon.GetInstance().ChangeTile(tile2, (TileType)((int)TileType.MovingBlock1_0 + 6 + (int)dir));
+							tile = BoardCommon.GetInstance().ChangeTile(tile, (TileType)((int)TileType.MovingBlock2T_0 + (int)dir));
+							tile2 = BoardCommon.GetInstance().ChangeTile(tile2, (TileType)((int)TileType.MovingBlock2H_0 + (int)dir));
 						}
 					}
 				}
@@ -2598,13 +2587,13 @@ public class BoardController : MonoBehaviour {
 				yield return new WaitForSeconds(0.1f);
 			}
 			
-		}while(!m_bRoyalJelly_DropAndDestory && (bNeedDrop || BoardCommon.GetInstance().GetCellCount() != 81));
+		}while(!m_bRoyalJelly_DropAndDestory && (bNeedDrop || BoardCommon.GetInstance().GetCellCount() != BoardCommon.m_BoardSize));
 		yield return null;
 	}
 	
 	void NoFirstToNormal()
 	{
-		for(int idx = 0 ; idx < 81 ; idx++)
+		for(int idx = 0 ; idx < BoardCommon.m_BoardSize ; idx++)
 		{
 			BoardTile tile = BoardCommon.GetInstance().GetTile(idx);
 			BoardCell cell = BoardCommon.GetInstance().GetCell(idx);
@@ -2651,7 +2640,7 @@ public class BoardController : MonoBehaviour {
 		List<BoardTile> normalTiles = new List<BoardTile>();
 		List<BoardTile> specialTiles = new List<BoardTile>();
 		
-		for(int idx = 0 ; idx < 81 ; idx++)
+		for(int idx = 0 ; idx < BoardCommon.m_BoardSize ; idx++)
 		{
 			BoardTile tile = BoardCommon.GetInstance().GetTile(idx);
 			if(tile.IsBombEffectable())
@@ -2782,16 +2771,16 @@ public class BoardController : MonoBehaviour {
 						case CellBombType.LINE_VB:
 						case CellBombType.LINE_SB:
 						case CellBombType.LINE_VSB:
-							if( m_MissionItemCounts[7] > 0)
-								MissionTargetIdx = 7;
+							if( m_MissionItemCounts[BoardCommon.m_MissionColorLine] > 0)
+								MissionTargetIdx = BoardCommon.m_MissionColorLine;
 							break;
 						case CellBombType.CIRCLE_BOMB:
-							if( m_MissionItemCounts[8] > 0)
-								MissionTargetIdx = 8;
+							if( m_MissionItemCounts[BoardCommon.m_MissionColorCircle] > 0)
+								MissionTargetIdx = BoardCommon.m_MissionColorCircle;
 							break;
 						case CellBombType.DOT_BOMB:
-							if( m_MissionItemCounts[9] > 0)
-								MissionTargetIdx = 9;
+							if( m_MissionItemCounts[BoardCommon.m_MissionColorDot] > 0)
+								MissionTargetIdx = BoardCommon.m_MissionColorDot;
 							break;
 						}
 					}
@@ -2802,19 +2791,19 @@ public class BoardController : MonoBehaviour {
 						{
 							m_MissionItemCounts[MissionTargetIdx]--;
 						}
-						bool bMissionNeed = true;
+						bool bItemsCleared = true;
 						for(int i = 0 ; i < m_MissionItemCounts.Count ; i++)
 						{
 							if(m_MissionItemCounts[i] > 0)
 							{
-								bMissionNeed = false;
+								bItemsCleared = false;
 								break;
 							}
 						}
 						
-						if(bMissionNeed)
+						if(bItemsCleared)
 						{
-							m_bMissionClear = (bMissionNeed && m_bScoreClear);
+							m_bMissionClear = (bItemsCleared && m_bScoreClear);
 							BoardCommon.GetInstance().m_MissionType = MapPreferences.MissionType.None;
 						}
 						
@@ -2829,17 +2818,17 @@ public class BoardController : MonoBehaviour {
 			default:
 				if(m_MissionScore > 0)
 				{
-					bool bMissionNeed = true;
+					bool bItemsCleared = true;
 					for(int i = 0 ; i < m_MissionItemCounts.Count ; i++)
 					{
 						if(m_MissionItemCounts[i] > 0)
 						{
-							bMissionNeed = false;
+							bItemsCleared = false;
 							break;
 						}
 					}
 					
-					if(bMissionNeed)
+					if(bItemsCleared)
 					{
 						m_bMissionClear = m_bScoreClear;
 					}
@@ -2893,7 +2882,7 @@ public class BoardController : MonoBehaviour {
 			
 			if( tile.m_tileType == TileType.Normal )
 			{
-				for( int dir = 0 ; dir < 6 ; dir++)
+				for( int dir = 0 ; dir < (int)BoardNeighborNames.BNN_MAX ; dir++)
 				{
 					int idx = BoardCommon.GetInstance().GetNeighbourIndex(tile,(BoardNeighborNames)dir);
 					
@@ -3108,7 +3097,7 @@ public class BoardController : MonoBehaviour {
 		BoardTile tile0 = BoardCommon.GetInstance().GetTile(_nCell);
 		if(tile0)
 		{
-			int nxIdx = BoardCommon.GetInstance().GetNeighbourIndex((TileCellBase)tile0, (BoardNeighborNames)dir);
+			int nxIdx = BoardCommon.GetInstance().GetNeighbourIndex(tile0, (BoardNeighborNames)dir);
 			if( nxIdx != -1)
 			{
 				BoardTile nxTile = BoardCommon.GetInstance().GetTile(nxIdx);
@@ -3124,7 +3113,7 @@ public class BoardController : MonoBehaviour {
 				
 				while(nxTile)
 				{
-					int nxNxIdx = BoardCommon.GetInstance().GetNeighbourIndex((TileCellBase)nxTile, (BoardNeighborNames)dir);
+					int nxNxIdx = BoardCommon.GetInstance().GetNeighbourIndex(nxTile, (BoardNeighborNames)dir);
 					if( nxNxIdx == -1)
 					{
 						break;
@@ -3301,7 +3290,7 @@ public class BoardController : MonoBehaviour {
 			return;
 		}
 		
-		int idxNeighbour = BoardCommon.GetInstance().GetNeighbourIndex((TileCellBase)_tile, (BoardNeighborNames)_dir);
+		int idxNeighbour = BoardCommon.GetInstance().GetNeighbourIndex(_tile, (BoardNeighborNames)_dir);
 		if( idxNeighbour == -1 )
 		{
 			return;
@@ -3321,7 +3310,7 @@ public class BoardController : MonoBehaviour {
 				_arr.Add(idxNeighbour);
 			}
 			
-			idxNeighbour = BoardCommon.GetInstance().GetNeighbourIndex((TileCellBase)tileNeighbour, (BoardNeighborNames)_dir);
+			idxNeighbour = BoardCommon.GetInstance().GetNeighbourIndex(tileNeighbour, (BoardNeighborNames)_dir);
 			if( idxNeighbour == -1 )
 			{
 				break;
@@ -3415,8 +3404,7 @@ public class BoardController : MonoBehaviour {
 			return;
 		}
 		
-		int indexSrc = _CellSrc.GetBoardIndex();
-		BoardTile tileSrc = BoardCommon.GetInstance().GetTile(indexSrc);
+		BoardTile tileSrc = BoardCommon.GetInstance().GetTile(_CellSrc.GetBoardIndex());
 		
 		if(! tileSrc.IsDraggable())
 		{
@@ -3425,8 +3413,7 @@ public class BoardController : MonoBehaviour {
 		
 		BoardCell CellDst = null;
 		
-		bool bMove = IsMovableDistance(_vMove);
-		if( bMove )
+		if( IsMovableDistance(_vMove) )
 		{
 			Vector3 vNormalOK = Vector3.Normalize(_vMove);
 			double angle_Cos = Vector3.Dot(new Vector3(0.0f, 1.0f, 0.0f), vNormalOK);
@@ -3513,7 +3500,7 @@ public class BoardController : MonoBehaviour {
 	int SameColorCount(CellType _cellType, BoardTile tile, int dir)
 	{
 		int iNum = 0;
-		int nx = BoardCommon.GetInstance().GetNeighbourIndex((TileCellBase)tile, (BoardNeighborNames)dir);
+		int nx = BoardCommon.GetInstance().GetNeighbourIndex(tile, (BoardNeighborNames)dir);
 		if( nx != -1 )
 		{
 			BoardCell nxCell = BoardCommon.GetInstance().GetCell(nx);
@@ -3522,7 +3509,7 @@ public class BoardController : MonoBehaviour {
 			{
 				iNum++;
 				BoardTile nxTile = BoardCommon.GetInstance().GetTile(nx);
-				nx = BoardCommon.GetInstance().GetNeighbourIndex((TileCellBase)nxTile, (BoardNeighborNames)dir);
+				nx = BoardCommon.GetInstance().GetNeighbourIndex(nxTile, (BoardNeighborNames)dir);
 				if( nx != -1 )
 				{
 					nxCell = BoardCommon.GetInstance().GetCell(nx);
@@ -3555,9 +3542,9 @@ public class BoardController : MonoBehaviour {
 		_CellSrc.m_cellType = cellTypes[1];
 		_CellDst.m_cellType = cellTypes[0];
 		
-		for(int nxCell = 0 ; nxCell < 2 ; nxCell++)
+		for(int iCell = 0 ; iCell < 2 ; iCell++)
 		{
-			BoardCell cellMainLoop = cells[nxCell];
+			BoardCell cellMainLoop = cells[iCell];
 			if( ! BoardCell.IsColor( cellMainLoop.m_cellType ) )
 			{
 				continue;
@@ -3596,8 +3583,7 @@ public class BoardController : MonoBehaviour {
 			m_bProcessRunning = true;
 			PlayerInput.GetInstance().EnableInput(false);
 			
-			int indexSrc = _CellSrc.GetBoardIndex();
-			BoardTile tileSrc = BoardCommon.GetInstance().GetTile(indexSrc);
+			BoardTile tileSrc = BoardCommon.GetInstance().GetTile(_CellSrc.GetBoardIndex());
 			
 			if(_CellDst == null)
 			{
@@ -3696,11 +3682,9 @@ public class BoardController : MonoBehaviour {
 		{
 			m_bProcessRunning = true;
 			
-			int indexSrc = _CellSrc.GetBoardIndex();
-			BoardTile tileSrc = BoardCommon.GetInstance().GetTile(indexSrc);
+			BoardTile tileSrc = BoardCommon.GetInstance().GetTile(_CellSrc.GetBoardIndex());
 			
-			int indexDst = _CellDst.GetBoardIndex();
-			BoardTile tileDst = BoardCommon.GetInstance().GetTile(indexDst );
+			BoardTile tileDst = BoardCommon.GetInstance().GetTile(_CellDst.GetBoardIndex() );
 			
 			_CellSrc.TransitionSwap(tileDst.transform.localPosition);
 			
@@ -3754,7 +3738,7 @@ public class BoardController : MonoBehaviour {
 		}
 
 		List<BoardTile> wilts = new List<BoardTile>();
-		for( int nCell = 0 ; nCell < 81 ; nCell ++)
+		for( int nCell = 0 ; nCell < BoardCommon.m_BoardSize ; nCell ++)
 		{
 			BoardTile Tile = BoardCommon.GetInstance().GetTile(nCell);
 			if(Tile.m_tileType == TileType.Wilt )
@@ -3769,7 +3753,7 @@ public class BoardController : MonoBehaviour {
 			int rand = Random.Range(0, wilts.Count);
 			
 			List<int> waysToChange = new List<int>();
-			for(int i = 0 ; i < 6 ; i++)
+			for(int i = 0 ; i < (int)BoardNeighborNames.BNN_MAX ; i++)
 			{
 				waysToChange.Add(i);
 			}
@@ -3777,7 +3761,7 @@ public class BoardController : MonoBehaviour {
 			while(waysToChange.Count > 0 && !bChanged)
 			{
 				int iWay = Random.Range(0, waysToChange.Count);
-				int indexNeighbour = BoardCommon.GetInstance().GetNeighbourIndex((TileCellBase)wilts[rand], (BoardNeighborNames)waysToChange[iWay]);
+				int indexNeighbour = BoardCommon.GetInstance().GetNeighbourIndex(wilts[rand], (BoardNeighborNames)waysToChange[iWay]);
 				waysToChange.RemoveAt(iWay);
 
 				if( indexNeighbour != -1)
@@ -3790,17 +3774,14 @@ public class BoardController : MonoBehaviour {
 						if( IsCellLive(cellChange) && ! cellChange.UnInfectable() )
 						{
 							
-							BoardTile newTile = BoardCommon.GetInstance().ChangeTile(indexNeighbour, TileType.Wilt );
-							
-							ChangeCellDefendOnTile ( newTile, false);
+							ChangeCellDefendOnTile ( BoardCommon.GetInstance().ChangeTile(indexNeighbour, TileType.Wilt ), false);
 							if(BoardCommon.GetInstance().m_MissionType == MapPreferences.MissionType.Wilt)
 							{
 								m_MissionItemCounts[0]++;
 							}
 							bChanged = true;
 							
-							BoardCell cell = BoardCommon.GetInstance().GetCell(indexNeighbour);
-							NGUITools.AddChild(cell.gameObject, ConstantObj.Instance.m_EffectInfect);
+							NGUITools.AddChild(BoardCommon.GetInstance().GetCell(indexNeighbour).gameObject, ConstantObj.Instance.m_EffectInfect);
 						}
 					}
 				}
@@ -3825,7 +3806,7 @@ public class BoardController : MonoBehaviour {
 		}
 		//End of Param Check
 		
-		int nxIdx = BoardCommon.GetInstance().GetNeighbourIndex((TileCellBase)_tile, (BoardNeighborNames)_dir);
+		int nxIdx = BoardCommon.GetInstance().GetNeighbourIndex(_tile, (BoardNeighborNames)_dir);
 		if( nxIdx != -1)
 		{
 			BoardCell nxCell = BoardCommon.GetInstance().GetCell(nxIdx);
@@ -3860,9 +3841,9 @@ public class BoardController : MonoBehaviour {
 					continue;
 				}
 				
-				for(int dir = 0 ; dir < 6 ; dir++)
+				for(int dir = 0 ; dir < (int)BoardNeighborNames.BNN_MAX ; dir++)
 				{
-					int nxIdx = BoardCommon.GetInstance().GetNeighbourIndex((TileCellBase)tile, (BoardNeighborNames)dir);
+					int nxIdx = BoardCommon.GetInstance().GetNeighbourIndex(tile, (BoardNeighborNames)dir);
 					if(nxIdx == -1)
 					{
 						continue;
@@ -3874,7 +3855,7 @@ public class BoardController : MonoBehaviour {
 						continue;
 					}
 					
-					int nx2Idx = BoardCommon.GetInstance().GetNeighbourIndex((TileCellBase)nxTile, (BoardNeighborNames)dir);
+					int nx2Idx = BoardCommon.GetInstance().GetNeighbourIndex(nxTile, (BoardNeighborNames)dir);
 					if(nx2Idx == -1)
 					{
 						continue;
@@ -3905,8 +3886,7 @@ public class BoardController : MonoBehaviour {
 							{
 								for(int i = 0 ; i < HintArray.Count; i++)
 								{
-									int hintIdx = HintArray[i];
-									m_HintArr.Add(BoardCommon.GetInstance().GetCell(hintIdx));
+									m_HintArr.Add(BoardCommon.GetInstance().GetCell(HintArray[i]));
 								}
 								return;
 							}
@@ -3927,7 +3907,7 @@ public class BoardController : MonoBehaviour {
 							CheckHintDragCell(nxTile, cell, HintArray, dir-1);
 							CheckHintDragCell(nxTile, cell, HintArray, dir-2);
 							
-							int idxPlusDir = BoardCommon.GetInstance().GetNeighbourIndex((TileCellBase)nx2Tile, (BoardNeighborNames)dir);
+							int idxPlusDir = BoardCommon.GetInstance().GetNeighbourIndex(nx2Tile, (BoardNeighborNames)dir);
 							if( idxPlusDir != -1)
 							{
 								BoardTile nxTilePlusDir = BoardCommon.GetInstance().GetTile(idxPlusDir);
@@ -3942,8 +3922,7 @@ public class BoardController : MonoBehaviour {
 							{
 								for(int i = 0 ; i < HintArray.Count; i++)
 								{
-									int hintIdx = HintArray[i];
-									m_HintArr.Add(BoardCommon.GetInstance().GetCell(hintIdx));
+									m_HintArr.Add(BoardCommon.GetInstance().GetCell(HintArray[i]));
 								}
 								return;
 							}
@@ -4105,22 +4084,22 @@ public class BoardController : MonoBehaviour {
 		case BombDirections.Vertical:
 			bool bFindV = false;
 			
-			List<int> cols = new List<int>();
-			for( int col = 0 ; col < 81 ; col++ )
+			List<int> cellIdxs = new List<int>();
+			for( int nCell = 0 ; nCell < BoardCommon.m_BoardSize ; nCell++ )
 			{
-				cols.Add(col);
+				cellIdxs.Add(nCell);
 			}
 			
-			while(cols.Count > 0)
+			while(cellIdxs.Count > 0)
 			{
-				int rand = Random.Range(0,cols.Count);
-				randomcell = BoardCommon.GetInstance().GetCell(cols[rand]);
+				int rand = Random.Range(0,cellIdxs.Count);
+				randomcell = BoardCommon.GetInstance().GetCell(cellIdxs[rand]);
 				if(randomcell.m_bombType == CellBombType.NONE)
 				{
 					bFindV = true;
 					break;
 				}
-				cols.RemoveAt(rand);
+				cellIdxs.RemoveAt(rand);
 			}
 			
 			if( bFindV )

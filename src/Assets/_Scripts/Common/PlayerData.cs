@@ -76,10 +76,10 @@ public class PlayerData : MonoBehaviour
 
 	private void Awake()
 	{
-		this.GetBoardAttributes();
+		this.GetPlayerData();
 	}
 
-	public void GetBoardAttributes()
+	public void GetPlayerData()
 	{
 		if (m_bInited) return;
 		
@@ -298,7 +298,7 @@ public class PlayerData : MonoBehaviour
 	{
 		DecreaseGold(ConstantObj.GoldItemPrices[_item, _sizeIndex]);
 		
-		if (_item == 0)
+		if (_item == (int)ConstantObj.ItemIndexes.Life)
 		{
 			AddLives(ConstantObj.GoldItemCounts[_item, _sizeIndex]);
 		}
@@ -436,8 +436,7 @@ public class PlayerData : MonoBehaviour
 				newlifeTime = newlifeTime.AddSeconds(1800);
 				NextLifeUpTime = newlifeTime.ToBinary();
 				
-				DateTime lifeUpTime = DateTime.FromBinary(NextLifeUpTime);
-				_strRemain = GetRemainedTimeString(lifeUpTime, DateTime.Now);
+				_strRemain = GetRemainedTimeString(DateTime.FromBinary(NextLifeUpTime), DateTime.Now);
 
 				return true;
 			}

@@ -331,7 +331,7 @@ public class GameController : MonoBehaviour {
 	}
 	
 	void Awake() {
-		PlayerData.GetInstance().GetBoardAttributes();
+		PlayerData.GetInstance().GetPlayerData();
 		m_bInited = true;
 	}
 	
