@@ -273,8 +273,7 @@ public class MapDataManager : MonoBehaviour
             string line = lines [i];
             string[] mapParse = line.Split (new string[] { "#" }, System.StringSplitOptions.None);
             if (mapParse.Length >= 4) {
-                FacebookPostMsg _fbPost = new FacebookPostMsg (mapParse);
-                m_FacebookPostMsgs.Add (_fbPost);
+                m_FacebookPostMsgs.Add (new FacebookPostMsg (mapParse));
             }
             else {
                 Debug.LogError ("Parsing line[" + i + "] : " + line);
@@ -311,8 +310,7 @@ public class MapDataManager : MonoBehaviour
             if (string.IsNullOrEmpty (_mapName)) {
                 _mapName = PlayerData.GetInstance ().m_strLatestMap;
                 if (PlayerData.GetInstance().m_strLatestStage != "G") {
-                    NodeEpisodeMap _placeMap = GetMap (PlayerData.GetInstance().m_strLatestMap);
-                    _mapName = _placeMap.Prev1;
+                    _mapName = GetMap (PlayerData.GetInstance().m_strLatestMap).Prev1;
                 }
             }
         }
@@ -397,8 +395,7 @@ public class MapDataManager : MonoBehaviour
             string line = lines [i];
             string[] mapParse = line.Split (new string[] { "," }, System.StringSplitOptions.None);
             if (mapParse.Length >= 3) {
-                NodeEpisodeMap _EpiMap = new NodeEpisodeMap (mapParse);
-                m_EpisodeFlow.Add (_EpiMap);
+                m_EpisodeFlow.Add (new NodeEpisodeMap (mapParse));
             }
             else {
                 Debug.LogError ("Parsing line[" + i + "] : " + line);
@@ -467,8 +464,7 @@ public class MapDataManager : MonoBehaviour
         if (!string.IsNullOrEmpty (_strSerializeData)) {
             BinaryFormatter _binForm = new BinaryFormatter ();
             _binForm.Binder = new EpisodeFlowBinder ();
-            MemoryStream _memSt = new MemoryStream (Convert.FromBase64String (_strSerializeData));
-            List<NodeEpisodeMap> _loadEpiMap = (List<NodeEpisodeMap>)_binForm.Deserialize (_memSt);
+            List<NodeEpisodeMap> _loadEpiMap = (List<NodeEpisodeMap>)_binForm.Deserialize (new MemoryStream (Convert.FromBase64String (_strSerializeData)));
         
             for (int i = 0; i < _loadEpiMap.Count; ++i) {
                 NodeEpisodeMap NowEpiMap = GetMap (_loadEpiMap [i].Name);
@@ -528,8 +524,7 @@ public class MapDataManager : MonoBehaviour
 
     public static void ShowExplorerMapFolder ()
     {
-        string strFullPathFileName = getResMapPath ().Replace ("/", "\\");
-        System.Diagnostics.Process.Start ("explorer.exe", "/select," + strFullPathFileName);
+        System.Diagnostics.Process.Start ("explorer.exe", "/select," + getResMapPath ().Replace ("/", "\\"));
     }
 
     static void CheckResMapDir ()
@@ -554,8 +549,7 @@ public class MapDataManager : MonoBehaviour
         }
 
         foreach (UnityEngine.Object map in maps) {
-            TextAsset tmap = (TextAsset)map;
-            m_MapFileList.Add (g_strDirMaps + "/" + tmap.name);
+            m_MapFileList.Add (g_strDirMaps + "/" + ((TextAsset)map).name);
         }
         
         m_MapFileCount = m_MapFileList.Count;
@@ -607,8 +601,7 @@ public class MapDataManager : MonoBehaviour
 
         int iBegin = 0;
         for (int i = 0; i < lines.Length; ++i) {
-            string line = lines [i];
-            string[] mapParse = line.Split (new string[] { " ", "\r" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] mapParse = lines [i].Split (new string[] { " ", "\r" }, StringSplitOptions.RemoveEmptyEntries);
             
             bool bFind = false;
 
@@ -629,7 +622,7 @@ public class MapDataManager : MonoBehaviour
                             BoardCommon.GetInstance().m_MaxColors = int.Parse(mapParse[1]);
                             break;
                         case MapPreferences.MapPreferencesEnum.LimitType:
-                            if (mapParse[1] == MapPreferences.LimitTypeString [0]) {
+                            if (mapParse[1] == MapPreferences.LimitTypeString [(int)MapPreferences.LimitType.Move]) {
                                 BoardCommon.GetInstance().m_LimitType = MapPreferences.LimitType.Move;
                             }
                             else {
@@ -700,21 +693,21 @@ public class MapDataManager : MonoBehaviour
             }
         }
         
-        if (m_MapPortals.Count != 81) {
+        if (m_MapPortals.Count != BoardCommon.m_BoardSize) {
             m_MapPortals.Clear ();
-            for (int i = 0; i < 81; ++i) {
+            for (int i = 0; i < BoardCommon.m_BoardSize; ++i) {
                 m_MapPortals.Add (0);
             }
         }
-        if (m_MapCells.Count != 81) {
+        if (m_MapCells.Count != BoardCommon.m_BoardSize) {
             m_MapCells.Clear ();
-            for (int i = 0; i < 81; ++i) {
+            for (int i = 0; i < BoardCommon.m_BoardSize; ++i) {
                 m_MapCells.Add ((int)BoardTile.GetCellType_DefendOnTile ((TileType)m_MapTiles [i]));
             }
         }
-        if (m_MapBombs.Count != 81) {
+        if (m_MapBombs.Count != BoardCommon.m_BoardSize) {
             m_MapBombs.Clear ();
-            for (int i = 0; i < 81; ++i) {
+            for (int i = 0; i < BoardCommon.m_BoardSize; ++i) {
                 m_MapBombs.Add (0);
             }
         }
@@ -788,8 +781,7 @@ public class MapDataManager : MonoBehaviour
             sb.Append ("\r\n");
         }
         
-        string fullpath = Path.Combine (getResMapPath (), _filename);
-        StreamWriter sw = new StreamWriter (fullpath);
+        StreamWriter sw = new StreamWriter (Path.Combine (getResMapPath (), _filename));
         sw.Write (sb.ToString ());
         sw.Close ();
     }

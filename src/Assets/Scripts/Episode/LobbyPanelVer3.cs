@@ -566,7 +566,7 @@ public class LobbyPanelVer3 : PanelBase
 
 	private void SetIconParent(Transform _trMap, bool _bGate)
 	{
-		int layer = m_objEpisodeMyIcon.layer = m_objEpisodeCurrentEffect.layer = _trMap.gameObject.layer;
+		m_objEpisodeMyIcon.layer = m_objEpisodeCurrentEffect.layer = _trMap.gameObject.layer;
 
 		m_objEpisodeMyIcon.transform.parent =	m_objEpisodeCurrentEffect.transform.parent = _trMap;
 		m_objEpisodeMyIcon.transform.localPosition = m_objEpisodeCurrentEffect.transform.localPosition = Vector3.zero;
@@ -687,10 +687,7 @@ public class LobbyPanelVer3 : PanelBase
 			string[] split = _MapName.Split('-');
 			if ( split.Length == 2 )
 			{
-				Transform trSearch = m_trListScrollView.FindChild(split[0]);
-				Transform trReturn = trSearch.FindChild(split[1]);
-
-				return trReturn;
+				return m_trListScrollView.FindChild(split[0]).FindChild(split[1]);
 			}
 		}
 		return null;
@@ -799,16 +796,16 @@ public class LobbyPanelVer3 : PanelBase
 				if ( !string.IsNullOrEmpty(m_strFriendsPrefabName) )
 				{
 					DeviceManager.GetInstance().Log( "trMap.childCount = "+trMap.childCount);
-					for ( int traitor = 0; traitor < trMap.childCount; ++ traitor )
+					for ( int i = 0; i < trMap.childCount; ++ i )
 					{
-						Transform trMapChild = trMap.GetChild(traitor);
+						Transform trMapChild = trMap.GetChild(i);
 						if ( trMapChild.name == m_strFriendsPrefabName )
 						{
-							DeviceManager.GetInstance().Log( "trMapChild["+traitor+"] found = " + trMapChild.name );
+							DeviceManager.GetInstance().Log( "trMapChild["+i+"] found = " + trMapChild.name );
 						}
 						else
 						{
-							DeviceManager.GetInstance().Log( "trMapChild["+traitor+"] = " + trMapChild.name );
+							DeviceManager.GetInstance().Log( "trMapChild["+i+"] = " + trMapChild.name );
 						}
 					}
 					
@@ -876,8 +873,7 @@ public class LobbyPanelVer3 : PanelBase
 
 	public IEnumerator DownIconPic(FacebookUserRank _rank)
 	{
-		string strUrl = _rank.PicUrl;
-		WWW www = new WWW( strUrl );
+		WWW www = new WWW( _rank.PicUrl );
 		yield return www;
 		
 		if( www.error != null )
@@ -1019,8 +1015,7 @@ public class LobbyPanelVer3 : PanelBase
 		{
 			yield return new WaitForSeconds(0.1f);
 		}
-		string strScreen = FileManager.GetInstance().strFileName;
-		FacebookManager.GetInstance().PostImage(strScreen);
+		FacebookManager.GetInstance().PostImage(FileManager.GetInstance().strFileName);
 
 		yield return null;
 	}

@@ -462,7 +462,7 @@ public class GamePanel : PanelBase
 		for (int i=1; i <= ConstantObj.ITEM_COUNT - 1; ++i)
 		{
 			int idx = i;
-			if (i == 7)
+			if (i == (int)ConstantObj.ItemIndexes.Move)
 			{
 				if (BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Time)
 				{
@@ -499,7 +499,7 @@ public class GamePanel : PanelBase
 		{
 			case ConstantObj.ItemIndexes.Move:
 			case ConstantObj.ItemIndexes.Time:
-				m_GameItems[7].transform.FindChild("Highlight").gameObject.SetActive(_bActivate);
+				m_GameItems[(int)ConstantObj.ItemIndexes.Move].transform.FindChild("Highlight").gameObject.SetActive(_bActivate);
 				break;
 			default:
 				if (m_GameItems[(int)_idx].transform.FindChild("Highlight") != null)
@@ -521,7 +521,7 @@ public class GamePanel : PanelBase
 			if (UIButton.current.transform.parent.gameObject == m_GameItems[i].gameObject)
 			{
 				int idx = i;
-				if (i == 7 && BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Time)
+				if (i == (int)ConstantObj.ItemIndexes.Move && BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Time)
 					idx = i+1;
 
 				GameController.GetInstance().PurchaseItem(idx, false);
@@ -543,7 +543,7 @@ public class GamePanel : PanelBase
 			if (UIButton.current.gameObject == m_GameItems[i])
 			{
 				int idx = i;
-				if (i == 7 && BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Time)
+				if (i == (int)ConstantObj.ItemIndexes.Move && BoardCommon.GetInstance().m_LimitType == MapPreferences.LimitType.Time)
 					idx = i+1;
 
 				if (!ConstantObj.Instance.m_bEditMode && GameController.GetInstance().GetItemCount(idx) <= 0)
@@ -615,7 +615,7 @@ public class GamePanel : PanelBase
 		}
 	}
 
-	Transform[] m_trMissions = new Transform[7]; // Item의 이미지와 이름을 바꿔주기위한...
+	Transform[] m_trMissions = new Transform[(int)MapPreferences.MissionType.MAX]; // Item의 이미지와 이름을 바꿔주기위한...
 	void AwakeMission()
 	{
 		Transform trImgTextMissions = GameObject.Find("GameMissionDisplay").transform;
@@ -653,7 +653,7 @@ public class GamePanel : PanelBase
 
 					if (iCheckIdx < BoardController.GetInstance().m_MissionItemCounts.Count)
 					{
-						trSprite.GetComponent<UISprite>().spriteName = ConstantObj.Instance.m_pfCellPrefab[6 + iCheckIdx].GetComponent<UISprite>().spriteName;
+						trSprite.GetComponent<UISprite>().spriteName = ConstantObj.Instance.m_pfCellPrefab[(int)CellType.Color1 + iCheckIdx].GetComponent<UISprite>().spriteName;
 						trLabel.GetComponent<UILabel>().text = BoardController.GetInstance().m_MissionItemCounts[iCheckIdx].ToString();
 					}
 					else
