@@ -232,7 +232,7 @@ public class BoardCommon : MonoBehaviour
 
 	public bool IsNeighbour(TileCellBase _src, int _index)
 	{
-		for( int i = 0; i < 6 ; i++ )
+		for( int i = 0; i < (int)BoardNeighborNames.BNN_MAX ; i++ )
 		{
 			if( GetNeighbourIndex(_src, (BoardNeighborNames)i) == _index )
 				return true;
@@ -266,7 +266,7 @@ public class BoardCommon : MonoBehaviour
 			obj.SetActive(false);
 
 			int rot = (_type - (int)TileType.ArrowDown) % 6;
-			secondObj.transform.Rotate(new Vector3(0,0, (float)(-60 * rot)));
+			secondObj.transform.Rotate(new Vector3(0,0, -60 * rot));
 		}
 		else
 		switch( (TileType)_type )

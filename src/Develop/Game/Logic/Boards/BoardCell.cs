@@ -186,8 +186,7 @@ public class BoardCell : TileCellBase
 
     private bool AddLineBombDir(BoardNeighborNames _eDir)
     {
-        GameObject obj = ConstantObj.Instance.m_pfDirPrefab;
-        GameObject dirObj = NGUITools.AddChild(gameObject, obj);
+        GameObject dirObj = NGUITools.AddChild(gameObject, ConstantObj.Instance.m_pfDirPrefab);
         Quaternion rQ = Quaternion.identity;
         switch (_eDir)
         {
@@ -437,8 +436,7 @@ public class BoardCell : TileCellBase
         {
             // default score
             var objScore = NGUITools.AddChild(GamePanel.GetInstance().GetPanelTiles1(), ConstantObj.Instance.m_pfCellScore);
-            var s = objScore.GetComponentInChildren<UILabel>();
-            s.text = _iScore.ToString();
+            objScore.GetComponentInChildren<UILabel>().text = _iScore.ToString();
             objScore.transform.localPosition = li.transform.localPosition;
         }
         else
@@ -638,7 +636,7 @@ public class BoardCell : TileCellBase
             transform.localPosition += vOverTop;
             {
                 float fV = 0.5555556f; // 1280*720 기본
-                iBoundFrame = (int)((float)_iDrops * fV) + 1;
+                iBoundFrame = (int)(_iDrops * fV) + 1;
                 m_CellMoves.Add(new CellMoveInfo(CellMoveType.Hide, (6 - iBoundFrame), -vOverTop));
             }
             break;
@@ -658,7 +656,7 @@ public class BoardCell : TileCellBase
         }
 
 
-        vMove /= (float)iBoundFrame;
+        vMove /= iBoundFrame;
         m_eMoveDone = OnMoveDone.CallCellDropEnded;
 
         m_CellMoves.Add(new CellMoveInfo(CellMoveType.Drop, iBoundFrame, vMove));
@@ -680,7 +678,7 @@ public class BoardCell : TileCellBase
         Vector3 vMove = _scaleTo - transform.localScale;
         if (_iFrame > 1)
         {
-            vMove /= (float)_iFrame;
+            vMove /= _iFrame;
         }
         m_CellMoves.Add(new CellMoveInfo(CellMoveType.Scale, _iFrame, vMove));
         m_eMoveDone = OnMoveDone.ReturnScale;

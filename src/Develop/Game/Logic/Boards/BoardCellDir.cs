@@ -40,7 +40,7 @@ public class BoardCellDir : MonoBehaviour
         Vector3 vMove = _restingPos - transform.localPosition;
         if (_iFrame > 1)
         {
-            vMove /= (float)_iFrame;
+            vMove /= _iFrame;
         }
         m_CellMoves.Add(new CellMoveInfo(CellMoveType.Move, _iFrame, vMove));
     }
@@ -49,7 +49,7 @@ public class BoardCellDir : MonoBehaviour
         Vector3 vMove = _scaleTo - transform.localScale;
         if (_iFrame > 1)
         {
-            vMove /= (float)_iFrame;
+            vMove /= _iFrame;
         }
         m_CellMoves.Add(new CellMoveInfo(CellMoveType.Scale, _iFrame, vMove));
     }

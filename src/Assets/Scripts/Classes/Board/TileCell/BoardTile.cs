@@ -131,7 +131,7 @@ public class BoardTile : TileCellBase
 		m_iFrame = 0;
 
 		int iFrame = 10 * _iDrops;
-		Vector3 vMove = (_restingPos - transform.localPosition) / (float)iFrame;
+		Vector3 vMove = (_restingPos - transform.localPosition) / iFrame;
 		m_CellMoves.Add(new CellMoveInfo(CellMoveType.Move, iFrame, vMove));
 	}
 
@@ -139,7 +139,7 @@ public class BoardTile : TileCellBase
 	public void TransitionRotateAmount(Vector3 _vAmount)
 	{
 		int iFrame = 10;
-		m_CellMoves.Add(new CellMoveInfo(CellMoveType.Rotate, iFrame, _vAmount / (float)iFrame));
+		m_CellMoves.Add(new CellMoveInfo(CellMoveType.Rotate, iFrame, _vAmount / iFrame));
 	}
 
 	void Update()

@@ -130,8 +130,7 @@ public class MapEditorPanel : MonoBehaviour
 			if (trToggle.GetComponent<UIToggle>() != null)
 			{
 				m_TabToggles.Add(trToggle.GetComponent<UIToggle>());
-				int	idx = m_TabToggles.Count - 1;
-				EventDelegate.Add(m_TabToggles[idx].onChange, OnTabChanged);
+				EventDelegate.Add(m_TabToggles[m_TabToggles.Count - 1].onChange, OnTabChanged);
 			}
 		}
 		
@@ -161,8 +160,7 @@ public class MapEditorPanel : MonoBehaviour
 			return;
 		
 		// 1. Portal들끼리 Target을 연결시켜 준다
-		bool bDbl = BoardController.GetInstance().PrepareStartPortal();
-		if (bDbl == false)
+		if (BoardController.GetInstance().PrepareStartPortal() == false)
 		{
 			SetMessage("Error : 한 줄에 두개 이상의 Start 포탈이 존재함");
 			return;
@@ -321,8 +319,7 @@ public class MapEditorPanel : MonoBehaviour
 			}
 		}
 		Transform	trRoyalJelly = trMapMission.Find("RoyalJelly");
-		Transform	tr1 = trRoyalJelly.Find("Color1");
-		m_0MapMissionRoyalJelly = tr1.GetComponent<UIInput>();
+		m_0MapMissionRoyalJelly = trRoyalJelly.Find("Color1").GetComponent<UIInput>();
 
 
 		// Map Variables : missionscore
@@ -366,7 +363,7 @@ public class MapEditorPanel : MonoBehaviour
 		MapDataManager.GetInstance().m_MapPortals.Clear();
 		MapDataManager.GetInstance().m_MapCells.Clear();
 		MapDataManager.GetInstance().m_MapBombs.Clear();
-		for (int i=0; i<81; ++i)
+		for (int i=0; i<BoardCommon.m_BoardSize; ++i)
 		{						
 			MapDataManager.GetInstance().m_MapTiles.Add((int)TileType.Normal);
 			MapDataManager.GetInstance().m_MapPortals.Add((int)PortalType.None);
@@ -385,7 +382,7 @@ public class MapEditorPanel : MonoBehaviour
 	public void	OnFileLoaded()
 	{
 		// 잘못된 맵 file이라면
-		if (MapDataManager.GetInstance().m_MapTiles.Count != 81)
+		if (MapDataManager.GetInstance().m_MapTiles.Count != BoardCommon.m_BoardSize)
 		{
 			MapDataManager.GetInstance().m_MapTiles.Clear();
 			return;
@@ -523,8 +520,7 @@ public class MapEditorPanel : MonoBehaviour
 			return;
 		
 		// 1. portal들 끼리 연결시켜 준다
-		bool bDbl = BoardController.GetInstance().PrepareStartPortal();
-		if (bDbl == false)
+		if (BoardController.GetInstance().PrepareStartPortal() == false)
 		{
 			SetMessage("Error : 한 줄에 두개 이상의 Start 포탈이 존재함");
 			return;
@@ -672,13 +668,11 @@ public class MapEditorPanel : MonoBehaviour
 		
 		if (_bTile == true)
 		{
-			BoardTile	tile = UIButton.current.GetComponent<BoardTile>();
-			Clicked = (TileCellBase)tile;
+			Clicked = UIButton.current.GetComponent<BoardTile>();
 		}
 		else
 		{
-			BoardCell	cell = UIButton.current.GetComponent<BoardCell>();
-			Clicked = (TileCellBase)cell;
+			Clicked = UIButton.current.GetComponent<BoardCell>();
 		}
 		
 		switch (m_SelTab)
