@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// items, gold and lives (issue 8): played through the lobby, the game panel and the purchase panels
+// items, gold and lives: played through the lobby, the game panel and the purchase panels
 public class ItemTests
 {
 	// a stage opened as the lobby opens it (stages after E01-1 are locked), with items given beforehand

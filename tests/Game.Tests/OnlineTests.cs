@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Issue 11: the game server (play data, items, ranks, version), Facebook sign-in, shares and friends on the map, screenshots
+// The game server (play data, items, ranks, version), Facebook sign-in, shares and friends on the map, screenshots
 public class OnlineTests : IDisposable
 {
 	GameServer m_Server;

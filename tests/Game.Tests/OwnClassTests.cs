@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The project's own classes (issue 3), each through the game code that uses it.
+// The project's own classes, each through the game code that uses it.
 public class OwnClassTests
 {
 	// the map editor with a map from its list (MapBtnLoad, then the list entry), then the given commands

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The start (issue 5): the player stand-in loads the scene layouts and the game and the map editor start.
+// The start: the player stand-in loads the scene layouts and the game and the map editor start.
 public class StartTests
 {
 	// as the README's game command: the loading label rises to 100%, show prints the Start panel, quit ends with 0
