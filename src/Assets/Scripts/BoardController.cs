@@ -423,7 +423,7 @@ public class BoardController : MonoBehaviour {
 				int BestScore = OpenMapNode.UserBestScore;
 				if(m_bMissionClear && BestScore < m_totalscore )
 				{
-					BestScore = OpenMapNode.UserBestScore = m_totalscore;
+					OpenMapNode.UserBestScore = m_totalscore;
 				}
 				PanelManager.GetInstance().OnShowResultPanel(true,OpenMapNode.Cleared);
 			}
